@@ -1,0 +1,14 @@
+namespace GoogleMobileAds.Api {
+	/// <summary>
+	/// Explicit values 0 to 6, so Top is the default zero value.
+	/// </summary>
+	public enum AdPosition {
+		Top = 0,
+		Bottom = 1,
+		TopLeft = 2,
+		TopRight = 3,
+		BottomLeft = 4,
+		BottomRight = 5,
+		Center = 6,
+	}
+}
