@@ -194,7 +194,7 @@ public class APIUtil {
 	private void ShowNewsDialog() {
 		hasPendingNews = true;
 		GameUtil gameUtil = GameUtil.GetInstance();
-		if (gameUtil.CurrentGamePage == GameUtil.GamePage.MainMenu) {
+		if (gameUtil.CurrentGamePage == GamePage.MainMenu) {
 			GUIMainMenu mainMenu = gameUtil.GetGUIMainMenu();
 			if (mainMenu != null) {
 				hasPendingNews = false;

@@ -29,7 +29,7 @@ public class AchievementUtil {
 	/// <summary>
 	/// With reLoadList true the passed list is ignored and saved data under "acc" is read instead.
 	/// </summary>
-	public bool HasPersonalAchievementAchieved(int[] achievedList, int aID, bool reLoadList) {
+	public bool HasPersonalAchievementAchieved(int[] achievedList, int aID, bool reLoadList = false) {
 		if (reLoadList) {
 			achievedList = GetAchievedPersonalAchievementList();
 		}
@@ -76,7 +76,7 @@ public class AchievementUtil {
 		return PrefsUtil.GetIntArray("acc", false);
 	}
 	
-	public string GetDescriptionByID(int aID, bool isPersonalAchievement) {
+	public string GetDescriptionByID(int aID, bool isPersonalAchievement = true) {
 		if (isPersonalAchievement) {
 			return Localization.Get("ap_" + aID);
 		}

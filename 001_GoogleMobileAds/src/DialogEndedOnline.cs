@@ -603,7 +603,7 @@ public class DialogEndedOnline : MonoBehaviour
         }
         else
         {
-            if ((gameUtil.gameType != GameType.Normal) 
+            if ((gameUtil.gameType != GameType.QuickPlay) 
                 && (gameUtil.gameType != GameType.PlayAgainInvitee)
                 && (gameUtil.gameType != GameType.PlayAgainInvitor))
             {

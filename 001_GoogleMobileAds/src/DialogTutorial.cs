@@ -29,13 +29,13 @@ public class DialogTutorial : DialogBase {
 		
 		// The ratio labels are filled only when the array has one entry per chess type; otherwise
 		// they keep their text.
-		if (chessTypeRatios != null && chessTypeRatios.Length == (int) ChessType.ChessTypeSize)
+		if (chessTypeRatios != null && chessTypeRatios.Length == (int) ChessType.King)
 		{
 			string strTime = Localization.Get("times");
-			lblRatio1.text = chessTypeRatios[(int)ChessType.Queen] + strTime;
-			lblRatio2.text = chessTypeRatios[(int)ChessType.Rook] + strTime;
-			lblRatio3.text = chessTypeRatios[(int)ChessType.Elephant] + strTime;
-			lblRatio4.text = chessTypeRatios[(int)ChessType.Pawn] + strTime;
+			lblRatio1.text = chessTypeRatios[(int)ChessType.General - 1] + strTime;
+			lblRatio2.text = chessTypeRatios[(int)ChessType.Car - 1] + strTime;
+			lblRatio3.text = chessTypeRatios[(int)ChessType.Elephant - 1] + strTime;
+			lblRatio4.text = chessTypeRatios[(int)ChessType.Soldier - 1] + strTime;
 		}
 	}
 	

@@ -1,4 +1,3 @@
-using Entity;
  
 using UnityEngine;
 using UnityEngine.UI;

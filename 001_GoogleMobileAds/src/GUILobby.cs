@@ -179,7 +179,7 @@ public class GUILobby : MonoBehaviour {
 			}
 			else
 			{
-				if (this.gameUtil.gameType == GameType.QuickMatch)
+				if (this.gameUtil.gameType == GameType.QuickPlay)
                 {
 					// Whole seconds since the search started; the retry checks below compare
 					// against this so each multiple of 10 or 20 fires only once.

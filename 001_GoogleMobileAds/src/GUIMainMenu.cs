@@ -720,7 +720,7 @@ public class GUIMainMenu : MonoBehaviour {
         // any other code as a cancel.
         if (resultCode == 1)
         {
-            this.connectionController.RetryConnection();
+            this.connectionController.RetryConnection(true, false, false);
         }
         else
         {

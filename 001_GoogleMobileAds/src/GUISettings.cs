@@ -940,8 +940,8 @@ public class GUISettings : GUIBase
 		ReportUtil reportUtil = ReportUtil.GetInstance();
 		string roomID = reportUtil.getRoomID();
 
-		gameUtil.SendEmail(false, roomID);
-		StartCoroutine(reportUtil.SendReportToServer());
+		gameUtil.SendEmail(false, roomID, string.Empty);
+		StartCoroutine(reportUtil.SendReportToServer(null, 0, null));
 	}
 	
 	public void BtnWebClicked()

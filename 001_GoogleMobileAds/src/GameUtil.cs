@@ -817,7 +817,7 @@ public class GameUtil
         return Localization.language == LANGUAGE_ZH_CN;
     }
 
-    public string GetCoinsStr(long coins, bool withUnit)
+    public string GetCoinsStr(long coins, bool withUnit = false)
     {
         string divideCoinsStr = string.Format("{0:#,###0}", coins);
         if (withUnit)

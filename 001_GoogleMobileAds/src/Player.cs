@@ -328,7 +328,7 @@ public class Player
 
     //設定遊戲顯示
     public void SetGameRecordDisplay(UILabel lblId, UISprite imgGender, UILabel lblCoins, 
-                                    UILabel lblRecords, UILabel lblWinRate, UISprite imgRank, bool withRate, bool withCoinTitle)
+                                    UILabel lblRecords, UILabel lblWinRate, UISprite imgRank, bool withRate, bool withCoinTitle = false)
     {
         GameUtil gameUtil = GameUtil.GetInstance();
 

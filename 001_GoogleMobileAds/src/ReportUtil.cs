@@ -26,6 +26,9 @@ public class ReportUtil
     private static ReportUtil instance;
 
     const string fileName = "rpactions";
+    public const string REPORT_ACTION_SHOW_DIALOG_DISCONNECT = "?Show Con Lost Dialog";
+    public const string REPORT_ACTION_START_PING = "?Start Ping ";
+    public const string REPORT_ACTION_END_PING = "?Ended Ping ";
 
     NetworkReachability connectionType;
 

@@ -9,11 +9,6 @@ using System;
 using Firebase.Analytics;
 using System.Security.Cryptography;
 
-public enum PromotionType{
-	NONE = 0,
-	HIGHER_PRIORITY_THAN_FRIST_PURCHASE = 1,
-	LOWER_PRIORITY_THAN_FRIST_PURCHASE = 2,
-}
 /// <summary>
 /// Singleton that holds the shop catalogue, sends purchase reports to the game server with retries,
 /// keeps unsent purchases on the device and works out bonuses.
@@ -451,7 +446,7 @@ public class ShopUtil {
 			}		
 			
 			gameUtil.SaveCoins(savedCoinsNew);
-			if(gameUtil.CurrentGamePage == GameUtil.PageType.Main){
+			if(gameUtil.CurrentGamePage == GamePage.MainMenu){
 				GUIMainMenu guiMainMenu = gameUtil.GetGUIMainMenu();
 				if(guiMainMenu != null){
 					guiMainMenu.LoadCoinsFromSave(gameUtil.me);
