@@ -2,7 +2,8 @@
 // real hierarchy, the MonoBehaviour lifecycle called by name through reflection, a simulated clock on
 // which coroutines, Invoke and tweens run, the filling of serialized fields that a scene or prefab would
 // hold, scene loading through builders that the host registers, WWW and Ping behind a base-URL setting,
-// and Resources read from the Resources folder shipped beside the game's code. Nothing is rendered.
+// and Resources read from the Resources folder shipped beside the game's code. Missing art (textures, audio
+// clips, materials, fonts in serialized fields) is a blank placeholder. Nothing is rendered.
 // Settings (environment variables): GAME_DATA_DIR (persistentDataPath, default ./data), GAME_API_BASE
 // (base URL that replaces the scheme and host of every requested URL; unset = requests fail as offline),
 // GAME_OFFLINE=1 (internetReachability says not reachable).
@@ -1112,6 +1113,16 @@ namespace UnityEngine
                 {
                     f.SetValue(c, Child(c, f.Name).gameObject);
                 }
+                else if (ft == typeof(Texture) || ft == typeof(Texture2D))
+                {
+                    f.SetValue(c, new Texture2D(2, 2) { name = f.Name });
+                }
+                else if (ft == typeof(AudioClip) || ft == typeof(Material) || ft == typeof(Font))
+                {
+                    Object asset = (Object)Activator.CreateInstance(ft);
+                    asset.name = f.Name;
+                    f.SetValue(c, asset);
+                }
                 else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
                 {
                     if (ft.Assembly == EngineAssembly)
@@ -1724,7 +1735,8 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
+        // As placed in a scene, the source holds a clip: a blank placeholder until the game sets one.
+        public AudioClip clip { get; set; } = new AudioClip();
         public float volume { get; set; } = 1;
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }

@@ -19,7 +19,7 @@ public class CalendarController : MonoBehaviour {
 	public DailyRewardCalendarDayController[] dayControllerArr;
 
 	/// <summary>
-	/// dayControllerArr needs at least 31 entries. Days beyond the month's length are hidden.
+	/// dayControllerArr needs at least 31 entries. Days beyond the month's length are hidden, the others shown.
 	/// dataStr is not read here.
 	/// </summary>
 	public void CreateCalendar(string dataStr, int totalDaysOfCurrentMonth, int year, int month, int currentDayOfMonth) {
@@ -30,6 +30,7 @@ public class CalendarController : MonoBehaviour {
 				DateTime day = new DateTime(year, month, i+1);
 				
 				Vector3 newDayPosition = getLocalPositionByWeek(day.DayOfWeek.ToString(), weekCount);
+				dayControllerArr[i].gameObject.SetActive(true);
 				dayControllerArr[i].Init(day.Day, currentDayOfMonth, newDayPosition);
 				if(i+1 == currentDayOfMonth) {
 					// The today marker and label are placed at the day cell just positioned,

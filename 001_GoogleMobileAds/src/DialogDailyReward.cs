@@ -15,8 +15,7 @@ public class DialogDailyReward : DialogBase {
 	public GUIShop guiShop;
 	public DialogFreeCoins dialogFreeCoins;
 	public CoinEffectController coinEffectController;
-	public GameObject goCalendar;
-	public GameObject dayCellPrefab;
+	public CalendarController calendar;
 	public GameObject goConsecutiveSignItems;
 	public GameObject consecutiveSignItemPrefab;
 	/// <summary>
@@ -30,7 +29,6 @@ public class DialogDailyReward : DialogBase {
 	private const int ConsecutiveSignGiftCount = 4;
 	private const string DateFormat = "yyyy-MM-dd";
 
-	private CalendarController calendar;
 	private bool isSubmitting;
 	// The day of the current month that the last sign request was for.
 	private int targetDay;
@@ -67,8 +65,7 @@ public class DialogDailyReward : DialogBase {
 	void Awake() {
 		audioUtil = AudioUtil.GetInstance();
 		gameUtil = GameUtil.GetInstance();
-		calendar = goCalendar.GetComponent<CalendarController>();
-		CreateCells();
+		CreateConsecutiveSignItems();
 	}
 
 	void OnEnable() {
@@ -92,20 +89,10 @@ public class DialogDailyReward : DialogBase {
 	}
 
 	/// <summary>
-	/// Makes the 31 day cells and the consecutive-sign items from their prefabs when the dialog does
-	/// not hold them yet. Each item's content carries its gift.
+	/// Makes the consecutive-sign items from their prefab when the dialog does not hold them yet.
+	/// Each item's content carries its gift.
 	/// </summary>
-	void CreateCells() {
-		if (calendar.dayControllerArr == null || calendar.dayControllerArr.Length == 0) {
-			calendar.dayControllerArr = new DailyRewardCalendarDayController[31];
-			for (int i = 0; i < 31; i++) {
-				GameObject cell = Instantiate(dayCellPrefab) as GameObject;
-				cell.name = "Day" + (i + 1);
-				cell.transform.parent = goCalendar.transform;
-				calendar.dayControllerArr[i] = cell.GetComponent<DailyRewardCalendarDayController>();
-			}
-		}
-
+	void CreateConsecutiveSignItems() {
 		if (consecutiveSignItems == null || consecutiveSignItems.Length == 0) {
 			consecutiveSignItems = new DailyRewardConsectiveSignItem[ConsecutiveSignGiftCount];
 			for (int i = 0; i < ConsecutiveSignGiftCount; i++) {
@@ -121,18 +108,23 @@ public class DialogDailyReward : DialogBase {
 	/// <summary>
 	/// Reply "rd": "dt" the server's date (yyyy-MM-dd), "sd" one character a day of the month ('1'
 	/// signed), "cg" the last consecutive-sign gift taken this month (-1 for none), "cr" the four
-	/// consecutive-sign gifts as "days:rewardID:count" separated by commas.
+	/// consecutive-sign gifts as strings "days:rewardID:count".
 	/// </summary>
 	public void OnGetDailyAwardDataResponse(SFSObject data) {
+		// May arrive before the dialog's first show.
+		gameUtil = GameUtil.GetInstance();
 		gameUtil.drDateStr = data.GetUtfString("dt");
 		gameUtil.drRewardDataStr = data.GetUtfString("sd");
-		gameUtil.drConsecutiveSignGiftTaken = (short)data.GetInt("cg");
-		gameUtil.drRewardsThisMonthStrArr = data.GetUtfString("cr").Split(',');
+		gameUtil.drConsecutiveSignGiftTaken = data.GetShort("cg");
+		gameUtil.drRewardsThisMonthStrArr = data.GetUtfStringArray("cr");
 		gameUtil.drLocalLastGetDRDataDate = DateTime.Now.ToString(DateFormat, CultureInfo.InvariantCulture);
 		gameUtil.drNeedToResetData = false;
 
-		lblMessage.text = string.Empty;
-		RefreshCalendar();
+		// A closed dialog draws the cached data when it is next shown.
+		if (gameObject.activeInHierarchy) {
+			lblMessage.text = string.Empty;
+			RefreshCalendar();
+		}
 	}
 
 	/// <summary>
@@ -142,13 +134,13 @@ public class DialogDailyReward : DialogBase {
 	public void OnGetDailyAwardRewardResponse(SFSObject data, bool isReSignIn) {
 		isSubmitting = false;
 
-		if (data.GetInt("rc") != 1) {
+		if (data.GetShort("rc") != 1) {
 			lblMessage.text = Localization.Get("dr_sign_fail");
 			return;
 		}
 
 		DailyRewardReward reward = new DailyRewardReward(data.GetInt("ri"), data.GetInt("rn"));
-		int giftID = data.ContainsKey("cg") ? data.GetInt("cg") : -1;
+		short giftID = data.ContainsKey("cg") ? data.GetShort("cg") : (short)-1;
 
 		int coins = reward.GetCoinsToReward();
 		string rewardStr = reward.ToRewardString();
@@ -156,7 +148,7 @@ public class DialogDailyReward : DialogBase {
 			DailyRewardReward gift = GetConsecutiveSignGift(giftID);
 			coins += gift.GetCoinsToReward();
 			rewardStr += " + " + gift.ToRewardString();
-			gameUtil.drConsecutiveSignGiftTaken = (short)giftID;
+			gameUtil.drConsecutiveSignGiftTaken = giftID;
 		}
 
 		MarkDaySigned(targetDay);
@@ -198,10 +190,6 @@ public class DialogDailyReward : DialogBase {
 		DateTime today = GetToday();
 		int daysInMonth = DateTime.DaysInMonth(today.Year, today.Month);
 
-		// CreateCalendar hides the cells past a short month but never shows them again.
-		for (int i = 0; i < daysInMonth; i++) {
-			calendar.dayControllerArr[i].gameObject.SetActive(true);
-		}
 		calendar.CreateCalendar(gameUtil.drRewardDataStr, daysInMonth, today.Year, today.Month, today.Day);
 
 		// Signed days get a tick; missed days before today get the re-sign sticker.

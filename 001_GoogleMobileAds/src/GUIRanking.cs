@@ -12,15 +12,24 @@ public class GUIRanking : GUIBase
 {
 	public GUIMainMenu guiMainMenu;
 
-	// Tab i shows ranking type i + 1.
-	public TabController[] tabs;
-
 	public GameObject rankingRowPrefab;
 	public UIGrid gridRanking;
 
+	// Tab i shows ranking type i + 1.
+	private TabController[] tabs;
 	private JSONNode rankingNode;
 	private int tabId = 0;
 	private List<GUIRankingRowController> rowList = new List<GUIRankingRowController>();
+
+	/// <summary>
+	/// The tabs are the page's TabControllers, in the order they sit in the page.
+	/// </summary>
+	protected override void Awake()
+	{
+		base.Awake();
+
+		tabs = GetComponentsInChildren<TabController>(true);
+	}
 
 	void OnEnable()
 	{

@@ -1,0 +1,194 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Single play through GameController as the host reaches it: a whole game against the AI with its
+/// history and replay, then the turn and capture rules that GameController adds to Chess.
+/// </summary>
+public class GameControllerTests
+{
+	static GameController StartLocalGame(string mode)
+	{
+		TestHost.Start();
+		TestHost.Click("DialogSinglePlayer", "ShowDialog");
+		TestHost.Click("DialogSinglePlayer", mode);
+		TestHost.Click("GUIMainMenu", "BtnPlayLocallyClicked");
+		return TestHost.Find("Game").GetComponent<GameController>();
+	}
+
+	static void Tap(int x, int y)
+	{
+		TestHost.Click("Game", "OnCellClicked", x.ToString(), y.ToString());
+	}
+
+	static IEnumerable<Grid> Cells(GameController gc)
+	{
+		return gc.Grids.Cast<Grid>();
+	}
+
+	/// <summary>The human's turn, chosen by the test: a capture, else a flip, else a random step.</summary>
+	static void PlayHumanTurn(GameController gc, System.Random random)
+	{
+		Player me = gc.Players[0];
+		List<Grid> mine = Cells(gc).Where(g => g.chess != null && g.chess.IsFlipped && g.chess.Owner == me).ToList();
+		foreach (Grid from in mine)
+		{
+			Grid to = Cells(gc).FirstOrDefault(g => g.chess != null && g.chess.IsFlipped && g.chess.Owner != me && from.chess.CanEat(g.chess, gc.Grids));
+			if (to != null)
+			{
+				Tap(from.x, from.y);
+				Tap(to.x, to.y);
+				return;
+			}
+		}
+		List<Grid> hidden = Cells(gc).Where(g => g.chess != null && !g.chess.IsFlipped).ToList();
+		if (hidden.Count > 0)
+		{
+			Grid g = hidden[random.Next(hidden.Count)];
+			Tap(g.x, g.y);
+			return;
+		}
+		// A random step; one refused by the repetition limit is followed by another.
+		for (int i = 0; i < 50 && gc.IsPlaying && gc.CurrentPlayerIndex == 0; i++)
+		{
+			Grid from = mine[random.Next(mine.Count)];
+			Grid to = Cells(gc).Where(g => from.chess.CanMoveTo(g)).OrderBy(g => random.Next()).FirstOrDefault();
+			if (to != null)
+			{
+				Tap(from.x, from.y);
+				Tap(to.x, to.y);
+			}
+		}
+	}
+
+	[Fact]
+	public void AGameAgainstTheAIEndsSavesItsHistoryAndReplays()
+	{
+		GameController gc = StartLocalGame("BtnVSCompClicked");
+		Assert.Equal(32, Cells(gc).Count(g => g.chess != null && !g.chess.IsFlipped));
+		Assert.True(gc.Players[1].isAI);
+
+		System.Random random = new System.Random(7);
+		for (int turn = 0; turn < 400 && gc.IsPlaying; turn++)
+		{
+			Assert.Equal(0, gc.CurrentPlayerIndex);
+			PlayHumanTurn(gc, random);
+			if (gc.IsPlaying)
+			{
+				Assert.Equal(1, gc.CurrentPlayerIndex);
+				TestHost.Wait(GameController.AI_DELAY);
+			}
+		}
+		Assert.False(gc.IsPlaying);
+		if (TestHost.Label("DialogMessage/lblMessage") == "rule_3_2_msg")
+		{
+			TestHost.Click("DialogMessage", "BtnYesClicked");	// The forced draw after too many quiet turns.
+			TestHost.Wait(1);
+		}
+		Assert.Empty(Engine.Errors);
+
+		List<string> history = HistoryPrefsUtil.GetStringList("HistoryNow", false);
+		string code = history.Last();
+		string result = TestHost.Label("DialogMessage/lblMessage");
+		Assert.StartsWith("replay_end_", result);
+		if (code == "0")
+		{
+			Assert.Equal("replay_end_draw", result);
+		}
+		else
+		{
+			Assert.Contains(code, new[] { "1", "2" });
+			Assert.Equal(code == "1" ? "replay_end_red_win" : "replay_end_black_win", result);
+		}
+
+		TestHost.Click("Game", "BtnReplayClicked");
+		TestHost.Click("HistoryController", "OnReplayNextClicked");
+		Assert.Equal("2", TestHost.Label("HistoryController/lblStep"));
+		Assert.Equal(31, Cells(TestHost.Find("Game").GetComponent<GameController>()).Count(g => g.chess != null && !g.chess.IsFlipped));
+		TestHost.Click("HistoryController", "OnReplayLastClicked");
+		Assert.True(TestHost.Find("HistoryController/replayEnd").activeSelf);
+		Assert.Equal(result, TestHost.Label("HistoryController/lblEnd"));
+
+		TestHost.Click("Game", "BtnBackClicked");
+		Assert.False(GameUtil.GetInstance().isReplay);
+		Assert.Empty(Engine.Errors);
+	}
+
+	/// <summary>Places pieces by OriginalIndex (face down) on the named cells; every other cell is empty.</summary>
+	static Chess[] Arrange(GameController gc, params (int index, int x, int y)[] pieces)
+	{
+		Chess[] all = gc.Players[0].chesses.Concat(gc.Players[1].chesses).ToArray();
+		Chess[] cells = new Chess[32];
+		foreach ((int index, int x, int y) in pieces)
+		{
+			cells[x * 8 + y] = all.First(c => c.OriginalIndex == index);
+		}
+		gc.FillGrids(cells);
+		return pieces.Select(p => cells[p.x * 8 + p.y]).ToArray();
+	}
+
+	[Fact]
+	public void TheFirstFlipGivesTheFlipperThatPiecesColour()
+	{
+		GameController gc = StartLocalGame("BtnVSPlayerClicked");
+		Chess theirs = Arrange(gc, (16, 0, 0), (0, 0, 1))[0];
+		Player first = gc.Players[0];
+
+		Tap(0, 0);
+
+		Assert.True(theirs.IsFlipped);
+		Assert.False(first.isRed);
+		Assert.True(gc.Players[1].isRed);
+		Assert.Same(first, theirs.Owner);
+		Assert.Contains(theirs, first.chesses);
+		Assert.Equal(1, gc.CurrentPlayerIndex);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void RefusedTapsChangeNothingAndCapturesFollowTheRules()
+	{
+		GameController gc = StartLocalGame("BtnVSPlayerClicked");
+		// Players[0]: soldier, general, horse, elephant, a face-down soldier; Players[1]: soldier, cannon.
+		Chess[] p = Arrange(gc, (0, 0, 0), (13, 1, 2), (7, 3, 2), (11, 3, 5), (1, 2, 7), (16, 1, 1), (21, 3, 0));
+		Chess general = p[1], elephant = p[3], hidden = p[4], soldier = p[5], cannon = p[6];
+		Tap(0, 0);	// Players[0] flips its own piece: it stays red, and Players[1] is to move.
+		Assert.True(gc.Players[0].isRed);
+		foreach (Chess c in new[] { general, p[2], elephant, soldier, cannon })
+		{
+			c.Flip();
+		}
+		Assert.Equal(1, gc.CurrentPlayerIndex);
+
+		Tap(1, 1);	// A soldier cannot take a general.
+		Tap(1, 2);
+		Tap(1, 2);	// The other side's piece cannot be selected ...
+		Tap(2, 2);	// ... nor moved.
+		Tap(3, 0);	// A cannon cannot take the next piece on its line without a screen.
+		Tap(3, 2);
+		Assert.False(gc.ApplyMove(2, 7, 2, 6));	// A face-down piece cannot move.
+		Assert.False(gc.ApplyMove(1, 2, 1, 3));	// Nor can the other side's piece.
+		Assert.Same(soldier, gc.Grids[1, 1].chess);
+		Assert.Same(general, gc.Grids[1, 2].chess);
+		Assert.Same(cannon, gc.Grids[3, 0].chess);
+		Assert.Null(gc.Grids[2, 2].chess);
+		Assert.Equal(1, gc.CurrentPlayerIndex);
+
+		Tap(3, 0);	// Over exactly one screen the cannon takes the elephant.
+		Tap(3, 5);
+		Assert.Same(cannon, gc.Grids[3, 5].chess);
+		Assert.Null(gc.Grids[3, 0].chess);
+		Assert.True(elephant.IsEaten);
+		Assert.Single(gc.chessEatenList2);
+		Assert.Equal(0, gc.CurrentPlayerIndex);
+
+		Tap(1, 2);	// The general steps into an empty cell.
+		Tap(2, 2);
+		Assert.Same(general, gc.Grids[2, 2].chess);
+		Assert.Equal(1, gc.CurrentPlayerIndex);
+		Assert.False(hidden.IsFlipped);
+		Assert.Empty(Engine.Errors);
+	}
+}

@@ -1,0 +1,181 @@
+using System.Linq;
+using Sfs2X.Requests;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// The online game as the host reaches it: the lobby's "ig" loads the Game scene, the taps go to the
+/// server as "ga." requests and the board changes only with the server's replies, handed in here.
+/// </summary>
+public class GameSFSControllerTests
+{
+	/// <summary>Cell 8 (x 1, y 0) holds my Soldier and cell 16 (x 2, y 0) the opponent's Soldier.</summary>
+	const string Players = "\"pid0\": \"18000123\", \"pnn0\": \"Alice\", \"pid1\": \"18000777\", \"pnn1\": \"Ann\", \"con18000777\": 3000, "
+		+ "\"ar\": [8,1,2,3,4,5,6,7,0,9,10,11,12,13,14,15,16,17,18,19,20,21,22,23,24,25,26,27,28,29,30,31]";
+
+	static GameController StartOnlineGame()
+	{
+		TestHost.StartLoggedIn();
+		TestHost.Click("GUIMainMenu", "BtnLeisureRoom1Clicked");
+		TestHost.Reply("gr", "{\"con\": 5000}");
+		TestHost.Event("ROOM_JOIN", "{\"room\": {\"id\": 12, \"name\": \"NR1_ab\"}}");
+		TestHost.Reply("ig", "{" + Players + "}");
+		TestHost.Reply("sg", "{}");
+		return TestHost.Find("Game").GetComponent<GameController>();
+	}
+
+	static void Tap(int x, int y)
+	{
+		TestHost.Click("Game", "OnCellClicked", x.ToString(), y.ToString());
+	}
+
+	static int SentCount(string cmd)
+	{
+		return TestHost.Sent.OfType<ExtensionRequest>().Count(r => r.Command == cmd);
+	}
+
+	[Fact]
+	public void AnOnlineGameRunsOnTheServersRepliesToItsEnd()
+	{
+		GameController gc = StartOnlineGame();
+		Assert.Equal("Alice", TestHost.Label("PlayerInfoController/lblPlayer1Name"));
+		Assert.Equal("Ann", TestHost.Label("PlayerInfoController/lblPlayer2Name"));
+		Assert.NotNull(TestHost.LastSent("ga.bi"));
+
+		Tap(1, 0);
+		ExtensionRequest flip = TestHost.LastSent("ga.fc");
+		Assert.Equal(1, flip.Params.GetInt("x"));
+		Assert.Equal(0, flip.Params.GetInt("y"));
+		Assert.False(gc.GetGrid(1, 0).chess.IsFlipped);
+
+		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 1, \"y\": 0}");
+		Assert.True(gc.GetGrid(1, 0).chess.IsFlipped);
+		Assert.Equal(1, gc.CurrentPlayerIndex);
+		Tap(0, 0);
+		Assert.Equal(1, SentCount("ga.fc"));
+
+		TestHost.Click("Game", "BtnResignClicked");
+		TestHost.Click("MessageBoard", "BtnYesClicked");
+		Assert.NotNull(TestHost.LastSent("ga.rs"));
+		TestHost.Reply("rs", "{\"pi\": 0}");
+		TestHost.Wait(1);
+
+		Assert.False(gc.IsPlaying);
+		Assert.True(TestHost.Find("DialogEndedOnline").activeInHierarchy);
+		Assert.Equal("resigned", TestHost.Label("DialogEndedOnline/lblMessage"));
+		Assert.Equal("-10", TestHost.Label("DialogEndedOnline/lblP1Result"));
+		Assert.Equal("+9", TestHost.Label("DialogEndedOnline/lblP2Result"));
+		Assert.Equal("4,990", TestHost.Label("DialogEndedOnline/lblCoins"));
+		Assert.Equal(new[] { "NR1" }, RejoinDataUtil.GetStringArray("rpl"));
+		Assert.Equal(new[] { "18000777_Ann" }, RejoinDataUtil.GetStringArray("onl"));
+		Assert.Equal(-1, RejoinDataUtil.GetInt("lri", -1));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheOpponentsMovesComeFromTheServer()
+	{
+		GameController gc = StartOnlineGame();
+		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 1, \"y\": 0}");
+		TestHost.Reply("fc", "{\"pi\": 1, \"x\": 2, \"y\": 0}");
+		Tap(0, 0);
+		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 0, \"y\": 0}");
+		Chess oppSoldier = gc.GetGrid(2, 0).chess;
+
+		TestHost.Reply("ec", "{\"pi\": 1, \"fx\": 2, \"fy\": 0, \"tx\": 1, \"ty\": 0}");
+		Assert.Same(oppSoldier, gc.GetGrid(1, 0).chess);
+		Assert.Null(gc.GetGrid(2, 0).chess);
+		Assert.Single(gc.chessEatenList2);
+		Assert.Equal(0, gc.CurrentPlayerIndex);
+
+		// My answer: the Horse takes the Soldier, sent as a capture.
+		Tap(0, 0);
+		Tap(1, 0);
+		Assert.Equal(1, TestHost.LastSent("ga.ec").Params.GetInt("tx"));
+		Assert.Same(oppSoldier, gc.GetGrid(1, 0).chess);
+
+		TestHost.Reply("se", "{\"pi\": 1, \"em\": \"e106\"}");
+		Assert.Equal("e106", TestHost.Find("PlayerInfoController/emoPlayer2").GetComponent<UISprite>().spriteName);
+		TestHost.Click("GameSFSController", "BtnChatClicked");
+		TestHost.Click("DialogChat", "EmotionClicked", "3");
+		Assert.Equal("e105", TestHost.LastSent("ga.se").Params.GetUtfString("em"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void DrawRequestsAreAnsweredThroughTheServer()
+	{
+		GameController gc = StartOnlineGame();
+		TestHost.Reply("dr", "{\"pi\": 1}");
+		Assert.Equal("draw_request", TestHost.Label("MessageBoard/lblMessage"));
+		TestHost.Click("MessageBoard", "BtnNoClicked");
+		Assert.False(TestHost.LastSent("ga.dy").Params.GetBool("ac"));
+		TestHost.Wait(11);
+		Assert.Equal(1, SentCount("ga.dy"));
+
+		TestHost.Click("GameSFSController", "SendDrawRequest");
+		Assert.NotNull(TestHost.LastSent("ga.dr"));
+		TestHost.Reply("dy", "{\"pi\": 1, \"ac\": false}");
+		Assert.Equal("draw_rejected", TestHost.Label("MessageBoard/lblMessage"));
+		Assert.True(gc.IsPlaying);
+
+		TestHost.Reply("dy", "{\"pi\": 1, \"ac\": true}");
+		TestHost.Wait(1);
+		Assert.False(gc.IsPlaying);
+		Assert.Equal("you_draw", TestHost.Label("DialogEndedOnline/lblMessage"));
+	}
+
+	[Fact]
+	public void ARejoinFindsItsSavedDataAndReplaysTheServersActions()
+	{
+		GameController gc = StartOnlineGame();
+		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 1, \"y\": 0}");
+		Assert.Equal(12, RejoinDataUtil.GetInt("lri"));
+		Assert.Equal("NR1", RejoinDataUtil.GetString("lgi"));
+		Assert.Equal((int)GameType.QuickPlay, RejoinDataUtil.GetInt("lgt", -1));
+		Assert.Equal(new[] { "18000123", "18000777" }, RejoinDataUtil.GetStringArray("lpd"));
+		Assert.StartsWith("8_N,1_N", RejoinDataUtil.GetString("lbr", "", true));
+		Assert.Contains(",0_Y,", RejoinDataUtil.GetString("lbr", "", true));
+		Assert.Equal(1, RejoinDataUtil.GetInt("bt", 0, true));
+		Assert.True(GameUtil.GetInstance().GetLastRoomID(true) == 12);
+
+		// As GUILobby.RejoinLastRoomNow after the room is joined again.
+		GameUtil.GetInstance().isRejoin = true;
+		GameUtil.GetInstance().initGameData = null;
+		SceneManager.LoadScene(GameUtil.SCENE_GAME);
+		TestHost.Wait(0.5f);
+		Assert.NotNull(TestHost.LastSent("ga.gd"));
+		TestHost.Reply("gd", "{" + Players + ", \"acs\": [\"f10\", \"f20\"]}");
+
+		gc = TestHost.Find("Game").GetComponent<GameController>();
+		Assert.True(gc.GetGrid(1, 0).chess.IsFlipped);
+		Assert.True(gc.GetGrid(2, 0).chess.IsFlipped);
+		Assert.Equal(0, gc.CurrentPlayerIndex);
+		Assert.Same(GameUtil.GetInstance().me, gc.Players[0]);
+		Assert.False(GameUtil.GetInstance().isRejoin);
+		Tap(0, 0);
+		Assert.Equal(0, TestHost.LastSent("ga.fc").Params.GetInt("x"));
+	}
+
+	[Fact]
+	public void OfflineTheDialogsActThroughGameController()
+	{
+		TestHost.Start();
+		TestHost.Click("DialogSinglePlayer", "ShowDialog");
+		TestHost.Click("DialogSinglePlayer", "BtnVSPlayerClicked");
+		TestHost.Click("GUIMainMenu", "BtnPlayLocallyClicked");
+		GameController gc = TestHost.Find("Game").GetComponent<GameController>();
+
+		TestHost.Click("GameSFSController", "TellServerToPass", "false", "true");
+		Assert.Equal(1, gc.CurrentPlayerIndex);
+		TestHost.Click("GameSFSController", "SendDrawRequest");
+		TestHost.Click("MessageBoard", "BtnNoClicked");
+		Assert.Equal("draw_rejected", TestHost.Label("MessageBoard/lblMessage"));
+		Assert.True(gc.IsPlaying);
+
+		TestHost.Click("GameSFSController", "ResignNow");
+		Assert.False(gc.IsPlaying);
+		Assert.Empty(TestHost.Sent.OfType<ExtensionRequest>().Where(r => r.Command.StartsWith("ga.")));
+	}
+}

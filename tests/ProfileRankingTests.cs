@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The profile and ranking pages, opened from the main menu after login, with their lists loaded
+/// from a web API served on this machine (GAME_API_BASE pointing at a local listener).
+/// </summary>
+public class ProfileRankingTests
+{
+	/// <summary>Answers each path with its body (404 for others) while in use; notes the URLs asked.</summary>
+	sealed class LocalApi : IDisposable
+	{
+		readonly HttpListener listener = new HttpListener();
+		readonly string previousBase = Environment.GetEnvironmentVariable("GAME_API_BASE");
+		public readonly List<string> Asked = new List<string>();
+
+		public LocalApi(Dictionary<string, string> replies)
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			listener.Start();
+			Environment.SetEnvironmentVariable("GAME_API_BASE", "http://127.0.0.1:" + port);
+			new Thread(() =>
+			{
+				while (listener.IsListening)
+				{
+					HttpListenerContext context;
+					try { context = listener.GetContext(); } catch (Exception) { return; }
+					lock (Asked) { Asked.Add(context.Request.Url.PathAndQuery); }
+					string body;
+					context.Response.StatusCode = replies.TryGetValue(context.Request.Url.AbsolutePath, out body) ? 200 : 404;
+					byte[] bytes = Encoding.UTF8.GetBytes(body ?? "");
+					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+					context.Response.Close();
+				}
+			}) { IsBackground = true }.Start();
+		}
+
+		public void Dispose()
+		{
+			listener.Close();
+			Environment.SetEnvironmentVariable("GAME_API_BASE", previousBase);
+		}
+	}
+
+	const string Records = "{\"records\":["
+		+ "{\"room\":\"r1\",\"pid1\":18000123,\"pid2\":2002,\"p1_result\":\"W\",\"p1_coin_change\":900,\"p1_coins\":10900,\"p2_coin_change\":-1000,\"p2_coins\":4000,\"reason\":\"nor_end\",\"zone\":\"NR1\",\"ratio\":1,\"created\":\"2024-05-02 21:10\",\"duration\":125,\"p1_rank_point\":1512,\"p1_rank_change\":12,\"p2_rank_point\":1388,\"p2_rank_change\":-12},"
+		+ "{\"room\":\"r2\",\"pid1\":3003,\"pid2\":18000123,\"p1_result\":\"W\",\"p1_coin_change\":1800,\"p1_coins\":22800,\"p2_coin_change\":-2000,\"p2_coins\":10000,\"reason\":\"resign\",\"zone\":\"NR1\",\"ratio\":2,\"created\":\"2024-05-02 20:41\",\"duration\":48,\"p1_rank_point\":1720,\"p1_rank_change\":10,\"p2_rank_point\":1500,\"p2_rank_change\":-10}]}";
+
+	const string Rankings = "{\"1\":[{\"rank\":1,\"nick\":\"Tiger\",\"v1\":1250000},{\"rank\":2,\"nick\":\"Horse\",\"v1\":980000}],"
+		+ "\"2\":[{\"rank\":1,\"nick\":\"General\",\"v1\":812,\"v2\":40,\"v3\":205}],"
+		+ "\"5\":[{\"rank\":1,\"nick\":\"General\",\"v1\":2480}]}";
+
+	static string[] Rows(string grid)
+	{
+		return TestHost.Find(grid).GetComponentsInChildren<UILabel>().Where(l => l.name == "lblName" || l.name == "lblDate").Select(l => l.text).ToArray();
+	}
+
+	[Fact]
+	public void ProfileListsMyGamesWithTotalsAndAnInfoButtonOpensTheGame()
+	{
+		using (LocalApi api = new LocalApi(new Dictionary<string, string> { { "/dark_chess/get_records.php", Records } }))
+		{
+			TestHost.StartLoggedIn();
+			TestHost.Click("GUIMainMenu", "BtnProfileClicked");
+
+			Assert.Contains("/dark_chess/get_records.php?i=18000123", api.Asked);
+			Assert.Equal(new[] { "2024-05-02 21:10", "2024-05-02 20:41" }, Rows("GUIProfile/gridGameRecords"));
+			// The second game is read from my side as player 2: p1's win is my loss.
+			Assert.Equal("lose", TestHost.Label("GUIProfile/gridGameRecords/Record01/lblStatus"));
+			Assert.Equal("1win 1lose 0draw", TestHost.Label("GUIProfile/lblTotalRecords"));
+			Assert.Equal("[FF0000]-1,100[-]", TestHost.Label("GUIProfile/lblTotalCoinChange"));
+			Assert.Equal("[0000FF]+2[-]", TestHost.Label("GUIProfile/lblTotalRankPointChange"));
+
+			TestHost.Click("GUIProfile/gridGameRecords/Record01", "BtnInfoClicked");
+			Assert.True(TestHost.Find("DialogGameRecordDetail").activeInHierarchy);
+			Assert.Equal("2024-05-02 20:41", TestHost.Label("DialogGameRecordDetail/lblDate"));
+			Assert.Equal("3003", TestHost.Label("DialogGameRecordDetail/lblOpponentName"));
+
+			// Back and in again: the rows and totals are rebuilt, not added to the old ones.
+			TestHost.Click("GUIProfile", "BtnBackClicked");
+			Assert.True(TestHost.Find("GUIMainMenu").activeInHierarchy);
+			TestHost.Click("GUIMainMenu", "BtnProfileClicked");
+			Assert.Equal(2, Rows("GUIProfile/gridGameRecords").Length);
+			Assert.Equal("1win 1lose 0draw", TestHost.Label("GUIProfile/lblTotalRecords"));
+			Assert.Empty(Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void RankingShowsTheRowsOfEachTypeByTab()
+	{
+		using (LocalApi api = new LocalApi(new Dictionary<string, string> { { "/dark_chess/get_ranking.php", Rankings } }))
+		{
+			TestHost.StartLoggedIn();
+			TestHost.Click("GUIMainMenu", "BtnRankingClicked");
+
+			Assert.Equal(new[] { "Tiger", "Horse" }, Rows("GUIRanking/gridRanking"));
+			Assert.Equal("$1,250,000", TestHost.Label("GUIRanking/gridRanking/Rank000/lblScore"));
+
+			TestHost.Click("GUIRanking", "BtnTab2Clicked");
+			Assert.Equal("812win 205lose 40draw", TestHost.Label("GUIRanking/gridRanking/Rank000/lblScore"));
+			Assert.Single(Rows("GUIRanking/gridRanking"));
+
+			// A type with no list in the reply shows no rows.
+			TestHost.Click("GUIRanking", "BtnTab3Clicked");
+			Assert.Empty(Rows("GUIRanking/gridRanking"));
+
+			TestHost.Click("GUIRanking", "BtnTab5Clicked");
+			Assert.Equal("2480", TestHost.Label("GUIRanking/gridRanking/Rank000/lblScore"));
+			Assert.Empty(Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void BothPagesOpenEmptyWhenTheApiCannotBeReachedOrAnswersNothing()
+	{
+		foreach (string reply in new[] { null, "" })
+		{
+			using (LocalApi api = new LocalApi(new Dictionary<string, string> { { "/dark_chess/get_records.php", reply }, { "/dark_chess/get_ranking.php", reply } }))
+			{
+				if (reply == null)
+				{
+					Environment.SetEnvironmentVariable("GAME_API_BASE", null);
+				}
+				TestHost.StartLoggedIn();
+				TestHost.Click("GUIMainMenu", "BtnProfileClicked");
+				Assert.True(TestHost.Find("GUIProfile").activeInHierarchy);
+				Assert.Empty(Rows("GUIProfile/gridGameRecords"));
+				Assert.Equal("0win 0lose 0draw", TestHost.Label("GUIProfile/lblTotalRecords"));
+
+				TestHost.Click("GUIProfile", "BtnBackClicked");
+				TestHost.Click("GUIMainMenu", "BtnRankingClicked");
+				Assert.True(TestHost.Find("GUIRanking").activeInHierarchy);
+				Assert.Empty(Rows("GUIRanking/gridRanking"));
+				Assert.Empty(Engine.Errors);
+			}
+		}
+	}
+}
