@@ -69,7 +69,7 @@ public static class GameScene
     }
 
     /// <summary>
-    /// The board as text for a host command: one line per row x, one cell per column y; "##" face
+    /// The board as text for the host's show: one line per row x, one cell per column y; "##" face
     /// down, "R"/"B" and the type's number face up, ".." empty; then whose turn it is.
     /// </summary>
     public static string Board()

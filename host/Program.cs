@@ -212,15 +212,19 @@ public static class Commands
     }
 
     /// <summary>
-    /// The screen: the active root objects, then one line per active object with a label's text or a
-    /// sprite's name, by its path.
+    /// The screen: the active root objects, the board in the Game scene, then one line per active
+    /// object (pieces aside) with a label's text or a sprite's name, by its path.
     /// </summary>
     public static string Show()
     {
         StringBuilder sb = new StringBuilder();
         List<GameObject> active = Engine.AllObjects().Where(go => go.activeInHierarchy).ToList();
         sb.AppendLine("[screen] " + string.Join(", ", active.Where(go => go.transform.parent == null).Select(go => go.name)));
-        foreach (GameObject go in active)
+        if (GameObject.Find("Game") != null)
+        {
+            sb.Append(GameScene.Board());
+        }
+        foreach (GameObject go in active.Where(go => Own<Chess>(go) == null))
         {
             UILabel label = Own<UILabel>(go);
             UISprite sprite = Own<UISprite>(go);
