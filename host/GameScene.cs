@@ -26,6 +26,10 @@ public static class GameScene
         FillBoard(game.GetComponent<GameController>());
         DialogChat chat = sfs.GetComponent<GameSFSController>().dialogChat;
         chat.imgEmotions = Scenes.Children<UISprite>(chat.tabEmotions.transform, Scenes.Names("imgEmotion", 32));
+        Scenes.Object("DialogChatInput", chat.tabChat.transform, typeof(DialogChatInput));
+        Scenes.Object("ThrowItemController", playerInfo.transform, typeof(ThrowItemController));
+        DialogBankruptPackPromotion packs = sfs.GetComponent<GameSFSController>().dialogEndedOnline.dialogBankrupPackPromotion;
+        packs.shopItemControllers = Scenes.Children<ShopItemController>(packs.transform, "pack0", "pack1");
         Scenes.Activate(camera, game, sfs, history, playerInfo);
     }
 
@@ -52,6 +56,15 @@ public static class GameScene
         info.photoGrey = new Texture2D(2, 2) { name = "photo_grey" };
         gc.chessEatenParent1.parent = info.EatenChesses1.transform;
         gc.chessEatenParent2.parent = info.EatenChesses2.transform;
+        info.dialogReport.imgRadioBoxes = Scenes.Children<UISprite>(info.dialogReport.panNormal.transform, Scenes.Names("imgRadioBox", 4));
+        foreach (UISprite box in info.dialogReport.imgRadioBoxes)
+        {
+            box.spriteName = "radio_off";
+        }
+        DialogEndedOnline ended = gc.gameSFSController.dialogEndedOnline;
+        ended.dialogReportGame.imgScoreArr = Scenes.Children<UISprite>(ended.dialogReportGame.transform, Scenes.Names("imgScore", 5));
+        ended.dialogReportGame.imgProblemArr = Scenes.Children<UISprite>(ended.dialogReportGame.transform, Scenes.Names("imgProblem", 3));
+        ended.dialogReportPlayer.imgProblemArr = Scenes.Children<UISprite>(ended.dialogReportPlayer.transform, Scenes.Names("imgProblem", 4));
 
         ChessEatenController tally = gc.chessEatenController;
         tally.chessEatenChess = Scenes.Children<ChessEatenChess>(tally.transform, Scenes.Names("chess", Slots.Length));

@@ -221,6 +221,10 @@ public static class MainMenuScene
         friends.imgTabs = Scenes.Children<UISprite>(friends.transform, Scenes.Names("imgTab", 2));
         friends.imgText = Scenes.Children<UISprite>(friends.transform, Scenes.Names("imgText", 2));
 
+        // Each referral indicator row holds five slots.
+        ReferralIndicatorRowController referRow = Find<GUIReferral>().indicatorRowPrefab.GetComponent<ReferralIndicatorRowController>();
+        referRow.imgReferIndicators = Scenes.Children<UISprite>(referRow.transform, Scenes.Names("imgReferIndicator", 5));
+        referRow.lblReferIndicators = Scenes.Children<UILabel>(referRow.transform, Scenes.Names("lblReferIndicator", 5));
         DialogTutorial tutorial = Find<DialogTutorial>();
         tutorial.goRules = new[] { tutorial.panRule1, tutorial.panRule2, tutorial.panRule3, tutorial.panRule4, tutorial.panRule5 };
 

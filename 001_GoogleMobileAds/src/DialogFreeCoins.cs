@@ -198,6 +198,7 @@ public class DialogFreeCoins : DialogBase
 		// Status above 0 allows a redemption, -1 means too many coins, and -2 means already
 		// redeemed today.
 		var status = gameUtil.GetBankruptRedeemptionStatus();
+		isSubmitting = status > 0;
 
 		if (status > 0) {
 			lblBankruptRedeem.text = Localization.Get("submiting");

@@ -46,6 +46,7 @@ public class GUIMission : GUIBase {
 		Mission[] dailyMissionList = missionUtil.DailyMissionList;
 		missionItemControllerList = new List<MissionItemController> ();
 		foreach (Mission mission in dailyMissionList) {
+			if (mission == null) continue;
 			GameObject itemObj = GameObject.Instantiate (itemMissionPrefab) as GameObject;
 			if (itemObj != null) {
 				itemObj.transform.parent = uiGridDailyMission.transform;

@@ -448,6 +448,7 @@ public class GUISettings : GUIBase
 	void RefreshSettings()
 	{
 		string targetLanguage = Localization.language;
+		targetLanguageCode = targetLanguage;
 		SetLanguageButtons(targetLanguage);
 		
 		SetMusicSlider();
@@ -618,7 +619,7 @@ public class GUISettings : GUIBase
 		}
 
 		// Language switches at once for preview; the confirm path re-applies targetLanguageCode,
-		// which starts as Traditional Chinese regardless of the current language.
+		// which starts as the current language.
 		Localization.language = targetLanguageCode;
 	}
 	

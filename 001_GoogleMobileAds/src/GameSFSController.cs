@@ -349,6 +349,8 @@ public class GameSFSController : MonoBehaviour
 		}
 		PlayerInfo().CheckToShowAddFriendButton();
 		PlayerInfo().SetChatBlockStatus(HasChatOn);
+		// Refills the report count once the 7-day window has passed.
+		GetDaysDifferenceFromLastReportDate();
 
 		SaveActionData();
 		SendDisconnectionInfo();

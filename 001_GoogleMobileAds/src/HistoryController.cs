@@ -58,7 +58,10 @@ public class HistoryController : MonoBehaviour
             if (gameUtil.replayId == 0)
             {
                 replayList = HistoryPrefsUtil.GetStringList("HistoryNow", false);
-                LoadReplay();
+                if (replayList != null && replayList.Count > 1)
+                {
+                    LoadReplay();
+                }
                 // When replaying the last game the save board starts closed; any saved slot opens
                 // it instead.
                 OnReplayBoardCloseClicked();
@@ -1156,7 +1159,7 @@ public class HistoryController : MonoBehaviour
             }
             else
             {
-                NativeDialogs.Instance.ShowMessageBox(Localization.Get("replay_save_native_dialog_title") + HistoryPrefsUtil.GetString("History1Name", Localization.Get("replay_btn_record_1"), false), string.Empty, new string[2] { Localization.Get("ok"), Localization.Get("cancel") },
+                NativeDialogs.Instance.ShowMessageBox(Localization.Get("replay_save_native_dialog_title") + tmpHistoryString1[0].Split('|')[3], string.Empty, new string[2] { Localization.Get("ok"), Localization.Get("cancel") },
                 true, (btn) =>
                 {
                     if (btn == Localization.Get("ok"))
