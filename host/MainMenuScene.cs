@@ -200,6 +200,11 @@ public static class MainMenuScene
         rooms.leisureRoomControllers = Scenes.Children<ItemRoomController>(rooms.LobbyRoomLeisure.transform, Scenes.Names("room", 2));
         rooms.ratioRoomControllers = Scenes.Children<ItemRoomController>(rooms.LobbyRoomRatio.transform, Scenes.Names("room", 3));
         rooms.challengeRoomControllers = Scenes.Children<ItemRoomController>(rooms.LobbyRoomChallenge.transform, Scenes.Names("room", 3));
+        // The inner room lists wait hidden until a room type is chosen (GUIRoomController.BtnRoom*Clicked).
+        foreach (GameObject panel in new[] { rooms.LobbyBtnPage, rooms.LobbyRoomLeisure, rooms.LobbyRoomRatio, rooms.LobbyRoomChallenge })
+        {
+            panel.SetActive(false);
+        }
 
         // GUIShop.ShopItemClickedCoroutine parses the item's name as its index; the tool item is "11".
         GUIShop shop = Find<GUIShop>();

@@ -77,6 +77,9 @@ public static class Commands
             case "answer":
                 Answer(words[0], rest.Substring(words[0].Length).Trim());
                 break;
+            case "key":
+                Input.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), words[0], true));
+                break;
             case "wait":
                 Wait(float.Parse(words[0], CultureInfo.InvariantCulture));
                 return;

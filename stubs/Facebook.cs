@@ -2,8 +2,8 @@
 // FB.Init calls back at once. LogInWithReadPermissions logs in as the user named by the
 // environment variable GAME_FB_USER (the Facebook user id; GAME_FB_NAME and GAME_FB_EMAIL are
 // optional), and reports Cancelled when it is not set. FB.API answers a Graph query about that user
-// ("/me?fields=...") with JSON made from the same settings. LogOut clears the token. Every call
-// answers synchronously and is printed as a "[facebook] ..." line.
+// ("/me?fields=...") with JSON made from the same settings. LogOut clears the token. Every call but the Graph
+// call (answered on the next engine frame, as the SDK answers later) answers synchronously; each is printed as a "[facebook] ..." line.
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -141,7 +141,10 @@ namespace Facebook.Unity
             }
             if (callback != null)
             {
-                callback(result);
+                // The Graph answer comes back later, as the SDK's does: on the next frame.
+                Action answer = null;
+                answer = () => { UnityEngine.Engine.Frame -= answer; callback(result); };
+                UnityEngine.Engine.Frame += answer;
             }
         }
 

@@ -146,6 +146,7 @@ namespace UnityEngine
             QuitRequested = false;
             Time.time = 0;
             Time.frameCount = 0;
+            Input.releasedFrame = -1;
         }
 
         internal static void Report(Exception e)
@@ -1619,9 +1620,19 @@ namespace UnityEngine
 
     public static class Input
     {
+        static KeyCode releasedKey;
+        internal static int releasedFrame = -1;
+
+        /// <summary>The host's key release: GetKeyUp(key) is true during the next frame only.</summary>
+        public static void ReleaseKey(KeyCode key)
+        {
+            releasedKey = key;
+            releasedFrame = Time.frameCount;
+        }
+
         public static bool GetKeyUp(KeyCode key)
         {
-            return false;
+            return releasedFrame == Time.frameCount && releasedKey == key;
         }
 
         public static bool GetMouseButtonDown(int button)

@@ -1370,7 +1370,7 @@ public class ConnectionController : MonoBehaviour
                 RejectInvitation(invitation);
             } else {
                 string message = Localization.Get ("fd_challenge_msg");
-                message = message.Replace ("#", guiFriends.FriendName);
+                message = message.Replace ("#", invitation.Params.GetUtfString("pnn"));
                 string[] buttonsNames = { Localization.Get ("yes"), Localization.Get ("no") };
                 dialogMessage.ShowDialog (Localization.Get ("fd_challenge"), message, buttonsNames, (string button) => {
                     if (button == buttonsNames[0]) {
@@ -1407,11 +1407,7 @@ public class ConnectionController : MonoBehaviour
         }
         guiGate.ShowGate(true);
 
-        guiLobby.gameObject.SetActive(true);
-        if (gameUtil.CurrentGamePageObj != null)
-        {
-            gameUtil.CurrentGamePageObj.SetActive(false);
-        }
+        gameUtil.GoToPage(gameUtil.CurrentGamePageObj, guiLobby.gameObject, GamePage.Lobby);
 
     }
 

@@ -313,7 +313,6 @@ public class GUILobby : MonoBehaviour {
     {
 		if (this.smartFox.IsConnected && this.gameUtil.HasInternetConnection())
 		{
-			this.connectionTimeUsed = 0f;
 			this.isConnecting = true; // don't allow do anything before process done
 
 			this.smartFox.AddEventListener(SFSEvent.ROOM_JOIN, OnRoomJoin);
@@ -734,6 +733,7 @@ public class GUILobby : MonoBehaviour {
 		if (resetTimer)
 		{
 			this.connectionTimeUsed = 0f;
+			this.lastReQuickMatchTime = 0;
 			this.isConnecting = false;
 		}
 

@@ -21,6 +21,7 @@ public class GameSFSController : MonoBehaviour
 	public DialogMessage2 dialogMessage2;
 	public DialogEndedOnline dialogEndedOnline;
 	public DialogConnectionLost dialogConnectionLost;
+	public DialogWrongMessage dialogWrongMessage;
 	public AnimSending animSending;
 	public UISprite btnChatSprite;
 
@@ -446,6 +447,11 @@ public class GameSFSController : MonoBehaviour
 			actionCount++;
 			ReportUtil.GetInstance().AddAction(actionLog);
 			SaveActionData();
+		}
+		else if (gameController.IsPlaying)
+		{
+			// The boards no longer agree: back to the menu, which rejoins the room.
+			dialogWrongMessage.ShowDialog();
 		}
 	}
 	#endregion
