@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using Sfs2X.Requests;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -325,51 +320,10 @@ public class InGameExtrasTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	/// <summary>The web API on this machine: "1" to every POST, whose path and form it notes; 404 otherwise.</summary>
-	sealed class ReportApi : IDisposable
-	{
-		readonly HttpListener listener = new HttpListener();
-		public readonly List<string> Posts = new List<string>();
-
-		public ReportApi()
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			listener.Prefixes.Add(url + "/");
-			listener.Start();
-			Environment.SetEnvironmentVariable("GAME_API_BASE", url);
-			new Thread(() =>
-			{
-				while (listener.IsListening)
-				{
-					HttpListenerContext context;
-					try { context = listener.GetContext(); } catch (Exception) { return; }
-					bool post = context.Request.HttpMethod == "POST";
-					if (post)
-					{
-						string form = new StreamReader(context.Request.InputStream).ReadToEnd();
-						lock (Posts) { Posts.Add(context.Request.Url.AbsolutePath + "?" + form); }
-					}
-					context.Response.StatusCode = post ? 200 : 404;
-					context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(post ? "1" : ""));
-					context.Response.Close();
-				}
-			}) { IsBackground = true }.Start();
-		}
-
-		public void Dispose()
-		{
-			listener.Close();
-			Environment.SetEnvironmentVariable("GAME_API_BASE", null);
-		}
-	}
-
 	[Fact]
 	public void AFinishedGameIsRatedThroughTheWebApi()
 	{
-		using (ReportApi api = new ReportApi())
+		using (LocalApi api = new LocalApi(new Dictionary<string, string> { { "/dark_chess/save_report_game.php", "1" } }))
 		{
 			StartOnlineGame();
 			TestHost.Reply("rs", "{\"pi\": 0}");
@@ -380,8 +334,8 @@ public class InGameExtrasTests
 			TestHost.Click("DialogReportGame", "BtnProblem2Clicked");
 			TestHost.Click("DialogReportGame", "BtnReportClicked");
 
-			string post = api.Posts.Single();
-			Assert.StartsWith("/dark_chess/save_report_game.php?ri=NR1_ab&pi=18000123&oi=18000777&cs=0&ps=4&p1=0&p2=1&p3=0&rp=K2", post);
+			string post = api.Asked.Single(a => a.StartsWith("/dark_chess/save_report_game.php "));
+			Assert.StartsWith("/dark_chess/save_report_game.php ri=NR1_ab&pi=18000123&oi=18000777&cs=0&ps=4&p1=0&p2=1&p3=0&rp=K2", post);
 			Assert.Equal("greport_msg_1", TestHost.Label("DialogReportSubmissionResult/lblMessage"));
 			Assert.Equal(0.5f, TestHost.Find("DialogEndedOnline/btnReportGame").GetComponent<UISprite>().alpha);
 			TestHost.Click("DialogReportSubmissionResult", "BtnOKClicked");

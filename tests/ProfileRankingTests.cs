@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -14,45 +10,6 @@ using Xunit;
 /// </summary>
 public class ProfileRankingTests
 {
-	/// <summary>Answers each path with its body (404 for others) while in use; notes the URLs asked.</summary>
-	sealed class LocalApi : IDisposable
-	{
-		readonly HttpListener listener = new HttpListener();
-		readonly string previousBase = Environment.GetEnvironmentVariable("GAME_API_BASE");
-		public readonly List<string> Asked = new List<string>();
-
-		public LocalApi(Dictionary<string, string> replies)
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			listener.Start();
-			Environment.SetEnvironmentVariable("GAME_API_BASE", "http://127.0.0.1:" + port);
-			new Thread(() =>
-			{
-				while (listener.IsListening)
-				{
-					HttpListenerContext context;
-					try { context = listener.GetContext(); } catch (Exception) { return; }
-					lock (Asked) { Asked.Add(context.Request.Url.PathAndQuery); }
-					string body;
-					context.Response.StatusCode = replies.TryGetValue(context.Request.Url.AbsolutePath, out body) ? 200 : 404;
-					byte[] bytes = Encoding.UTF8.GetBytes(body ?? "");
-					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-					context.Response.Close();
-				}
-			}) { IsBackground = true }.Start();
-		}
-
-		public void Dispose()
-		{
-			listener.Close();
-			Environment.SetEnvironmentVariable("GAME_API_BASE", previousBase);
-		}
-	}
-
 	const string Records = "{\"records\":["
 		+ "{\"room\":\"r1\",\"pid1\":18000123,\"pid2\":2002,\"p1_result\":\"W\",\"p1_coin_change\":900,\"p1_coins\":10900,\"p2_coin_change\":-1000,\"p2_coins\":4000,\"reason\":\"nor_end\",\"zone\":\"NR1\",\"ratio\":1,\"created\":\"2024-05-02 21:10\",\"duration\":125,\"p1_rank_point\":1512,\"p1_rank_change\":12,\"p2_rank_point\":1388,\"p2_rank_change\":-12},"
 		+ "{\"room\":\"r2\",\"pid1\":3003,\"pid2\":18000123,\"p1_result\":\"W\",\"p1_coin_change\":1800,\"p1_coins\":22800,\"p2_coin_change\":-2000,\"p2_coins\":10000,\"reason\":\"resign\",\"zone\":\"NR1\",\"ratio\":2,\"created\":\"2024-05-02 20:41\",\"duration\":48,\"p1_rank_point\":1720,\"p1_rank_change\":10,\"p2_rank_point\":1500,\"p2_rank_change\":-10}]}";

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using Prime31;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,53 +13,12 @@ using Xunit;
 /// </summary>
 public class ShopCoinsTests
 {
-	/// <summary>Answers pcoins_android_8.php with the given body while in use; keeps each report's fields.</summary>
-	sealed class PurchaseApi : IDisposable
+	const string Pcoins = "/dark_chess/pcoins_android_8.php";
+
+	/// <summary>The web API answering the purchase reports with the given body.</summary>
+	static LocalApi PurchaseApi(string body = "{\"status\": \"success\"}")
 	{
-		readonly HttpListener listener = new HttpListener();
-		readonly string previousBase = Environment.GetEnvironmentVariable("GAME_API_BASE");
-		public readonly List<Dictionary<string, string>> Reports = new List<Dictionary<string, string>>();
-		public volatile string Body;
-
-		public PurchaseApi(string body = "{\"status\": \"success\"}")
-		{
-			Body = body;
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			listener.Start();
-			Environment.SetEnvironmentVariable("GAME_API_BASE", "http://127.0.0.1:" + port);
-			new Thread(() =>
-			{
-				while (listener.IsListening)
-				{
-					HttpListenerContext context;
-					try { context = listener.GetContext(); } catch (Exception) { return; }
-					bool isReport = context.Request.Url.AbsolutePath == "/dark_chess/pcoins_android_8.php";
-					if (isReport)
-					{
-						string form = new StreamReader(context.Request.InputStream).ReadToEnd();
-						lock (Reports)
-						{
-							Reports.Add(form.Split('&').Select(f => f.Split(new[] { '=' }, 2))
-								.ToDictionary(p => WebUtility.UrlDecode(p[0]), p => WebUtility.UrlDecode(p[1])));
-						}
-					}
-					context.Response.StatusCode = isReport ? 200 : 404;
-					byte[] bytes = System.Text.Encoding.UTF8.GetBytes(isReport ? Body : "");
-					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-					context.Response.Close();
-				}
-			}) { IsBackground = true }.Start();
-		}
-
-		public void Dispose()
-		{
-			listener.Close();
-			Environment.SetEnvironmentVariable("GAME_API_BASE", previousBase);
-		}
+		return new LocalApi(new Dictionary<string, string> { { Pcoins, body } });
 	}
 
 	/// <summary>Cell 8 holds my Soldier, cell 16 the opponent's (as in GameSFSControllerTests).</summary>
@@ -98,7 +53,7 @@ public class ShopCoinsTests
 	[Fact]
 	public void BoughtCoinsAndVIPAreCreditedOnceTheServerConfirms()
 	{
-		using (PurchaseApi api = new PurchaseApi())
+		using (LocalApi api = PurchaseApi())
 		{
 			// "hps": this player has bought before, so no first-purchase bonus.
 			LogIn(5000, "\"hps\": true");
@@ -106,16 +61,16 @@ public class ShopCoinsTests
 			TestHost.Click("GUIShop/2", "OnClick");
 			StoreCompletes("battledarkchess.coin3");
 
-			Assert.Equal("c3", api.Reports[0]["pt"]);
-			Assert.Equal("18000123", api.Reports[0]["pid"]);
-			Assert.Contains("battledarkchess.coin3", api.Reports[0]["data"]);
+			Assert.Equal("c3", api.Forms(Pcoins)[0]["pt"]);
+			Assert.Equal("18000123", api.Forms(Pcoins)[0]["pid"]);
+			Assert.Contains("battledarkchess.coin3", api.Forms(Pcoins)[0]["data"]);
 			Assert.Equal("105,000", TestHost.Label("GUIGeneralPanelTop/lblCoins"));
 			Assert.Contains("purchase_success", NativeDialogs.Instance.Pending);
 			Assert.False(PrefsUtil.GetBool("np"));
 
 			TestHost.Click("GUIShop", "BtnVIPMonthlyClicked");
 			StoreCompletes("battledarkchess.submon1");
-			Assert.Equal("s2", api.Reports[1]["pt"]);
+			Assert.Equal("s2", api.Forms(Pcoins)[1]["pt"]);
 			Assert.True(GameUtil.GetInstance().isVIP);
 			Assert.Equal(1, GameUtil.GetInstance().me.SignInCardCount);
 			Assert.Empty(Engine.Errors);
@@ -125,7 +80,7 @@ public class ShopCoinsTests
 	[Fact]
 	public void FirstPurchaseAddsItsBonusOnceAndTheOfferGoes()
 	{
-		using (PurchaseApi api = new PurchaseApi())
+		using (LocalApi api = PurchaseApi())
 		{
 			LogIn(5000);
 			// The bonuses are set up 5.5 s after launch (MainController.InitGameConfigsFromPHP).
@@ -150,7 +105,7 @@ public class ShopCoinsTests
 	[Fact]
 	public void ABankruptPlayerPicksAPackAfterTheGameAndTheShopBuysIt()
 	{
-		using (PurchaseApi api = new PurchaseApi())
+		using (LocalApi api = PurchaseApi())
 		{
 			LogIn(150, "\"hps\": true");
 			TestHost.Click("GUIMainMenu", "BtnLeisureRoom1Clicked");
@@ -172,7 +127,7 @@ public class ShopCoinsTests
 			Assert.True(Shown("GUIShop/6"));
 			StoreCompletes("battledarkchess.bkr1");
 
-			Assert.Equal("b1", api.Reports[0]["pt"]);
+			Assert.Equal("b1", api.Forms(Pcoins)[0]["pt"]);
 			Assert.Equal("42,140", TestHost.Label("GUIGeneralPanelTop/lblCoins"));
 			Assert.False(Shown("GUIShop/6"));
 			Assert.Empty(Engine.Errors);
@@ -232,7 +187,7 @@ public class ShopCoinsTests
 	[Fact]
 	public void PurchaseChecks()
 	{
-		using (PurchaseApi api = new PurchaseApi("{\"status\": \"fail\"}"))
+		using (LocalApi api = PurchaseApi("{\"status\": \"fail\"}"))
 		{
 			LogIn(5000, "\"hps\": true");
 			TestHost.Click("GUIMainMenu", "BtnShopClicked");
@@ -241,14 +196,14 @@ public class ShopCoinsTests
 			// A payload the game did not give is refused, and nothing is reported.
 			GoogleIAB.CompletePurchaseForTest("battledarkchess.coin1", "FORGED");
 			Assert.Contains("purchase_invalid", NativeDialogs.Instance.Pending);
-			Assert.Empty(api.Reports);
+			Assert.Empty(api.Forms(Pcoins));
 
 			// The server does not confirm: no coins, the purchase is kept and sent again at the next login.
 			StoreCompletes("battledarkchess.coin1");
 			Assert.Contains("purchase_error", NativeDialogs.Instance.Pending);
 			Assert.Equal("5,000", TestHost.Label("GUIGeneralPanelTop/lblCoins"));
 			Assert.True(PrefsUtil.GetBool("np"));
-			api.Body = "{\"status\": \"success\"}";
+			api.Replies[Pcoins] = "{\"status\": \"success\"}";
 			string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 			TestHost.Reset();
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
@@ -256,8 +211,8 @@ public class ShopCoinsTests
 			TestHost.Wait(1);
 			TestHost.Event("LOGIN", Login(5000, "\"hps\": true"));
 			TestHost.Wait(1);
-			Assert.Equal(2, api.Reports.Count);
-			Assert.Equal("c1", api.Reports[1]["pt"]);
+			Assert.Equal(2, api.Forms(Pcoins).Count);
+			Assert.Equal("c1", api.Forms(Pcoins)[1]["pt"]);
 			Assert.Equal(12000, GameUtil.GetInstance().GetCoinsFromSave());
 			Assert.False(PrefsUtil.GetBool("np"));
 		}

@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using Sfs2X;
 using Sfs2X.Requests;
 using UnityEngine;
@@ -19,46 +14,6 @@ using Xunit;
 /// </summary>
 public class StartupLoginTests
 {
-	/// <summary>Answers each path with its body (404 for others) while in use; notes each request and POST body.</summary>
-	sealed class LocalApi : IDisposable
-	{
-		readonly HttpListener listener = new HttpListener();
-		readonly string previousBase = Environment.GetEnvironmentVariable("GAME_API_BASE");
-		public readonly List<string> Asked = new List<string>();
-
-		public LocalApi(Dictionary<string, string> replies)
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			listener.Start();
-			Environment.SetEnvironmentVariable("GAME_API_BASE", "http://127.0.0.1:" + port);
-			new Thread(() =>
-			{
-				while (listener.IsListening)
-				{
-					HttpListenerContext context;
-					try { context = listener.GetContext(); } catch (Exception) { return; }
-					string posted = new StreamReader(context.Request.InputStream).ReadToEnd();
-					lock (Asked) { Asked.Add(context.Request.Url.PathAndQuery + (posted.Length > 0 ? " " + posted : "")); }
-					string body;
-					context.Response.StatusCode = replies.TryGetValue(context.Request.Url.AbsolutePath, out body) ? 200 : 404;
-					byte[] bytes = Encoding.UTF8.GetBytes(body ?? "");
-					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-					context.Response.Close();
-				}
-			}) { IsBackground = true }.Start();
-		}
-
-		public void Dispose()
-		{
-			listener.Close();
-			Environment.SetEnvironmentVariable("GAME_API_BASE", previousBase);
-		}
-	}
-
 	/// <summary>A launch as TestHost.Start, with saved data or a failing connect prepared first.</summary>
 	static void Launch(Action beforeLoad)
 	{
