@@ -10,35 +10,15 @@ using Xunit;
 /// </summary>
 public class GameSFSControllerTests
 {
-	/// <summary>Cell 8 (x 1, y 0) holds my Soldier and cell 16 (x 2, y 0) the opponent's Soldier.</summary>
-	const string Players = "\"pid0\": \"18000123\", \"pnn0\": \"Alice\", \"pid1\": \"18000777\", \"pnn1\": \"Ann\", \"con18000777\": 3000, "
-		+ "\"ar\": [8,1,2,3,4,5,6,7,0,9,10,11,12,13,14,15,16,17,18,19,20,21,22,23,24,25,26,27,28,29,30,31]";
-
-	static GameController StartOnlineGame()
-	{
-		TestHost.StartLoggedIn();
-		TestHost.Click("GUIMainMenu", "BtnLeisureRoom1Clicked");
-		TestHost.Reply("gr", "{\"con\": 5000}");
-		TestHost.Event("ROOM_JOIN", "{\"room\": {\"id\": 12, \"name\": \"NR1_ab\"}}");
-		TestHost.Reply("ig", "{" + Players + "}");
-		TestHost.Reply("sg", "{}");
-		return TestHost.Find("Game").GetComponent<GameController>();
-	}
-
 	static void Tap(int x, int y)
 	{
 		TestHost.Click("Game", "OnCellClicked", x.ToString(), y.ToString());
 	}
 
-	static int SentCount(string cmd)
-	{
-		return TestHost.Sent.OfType<ExtensionRequest>().Count(r => r.Command == cmd);
-	}
-
 	[Fact]
 	public void AnOnlineGameRunsOnTheServersRepliesToItsEnd()
 	{
-		GameController gc = StartOnlineGame();
+		GameController gc = TestHost.StartOnlineGame();
 		Assert.Equal("Alice", TestHost.Label("PlayerInfoController/lblPlayer1Name"));
 		Assert.Equal("Ann", TestHost.Label("PlayerInfoController/lblPlayer2Name"));
 		Assert.NotNull(TestHost.LastSent("ga.bi"));
@@ -53,7 +33,7 @@ public class GameSFSControllerTests
 		Assert.True(gc.GetGrid(1, 0).chess.IsFlipped);
 		Assert.Equal(1, gc.CurrentPlayerIndex);
 		Tap(0, 0);
-		Assert.Equal(1, SentCount("ga.fc"));
+		Assert.Equal(1, TestHost.SentCount("ga.fc"));
 
 		TestHost.Click("Game", "BtnResignClicked");
 		TestHost.Click("MessageBoard", "BtnYesClicked");
@@ -76,7 +56,7 @@ public class GameSFSControllerTests
 	[Fact]
 	public void TheOpponentsMovesComeFromTheServer()
 	{
-		GameController gc = StartOnlineGame();
+		GameController gc = TestHost.StartOnlineGame();
 		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 1, \"y\": 0}");
 		TestHost.Reply("fc", "{\"pi\": 1, \"x\": 2, \"y\": 0}");
 		Tap(0, 0);
@@ -106,13 +86,13 @@ public class GameSFSControllerTests
 	[Fact]
 	public void DrawRequestsAreAnsweredThroughTheServer()
 	{
-		GameController gc = StartOnlineGame();
+		GameController gc = TestHost.StartOnlineGame();
 		TestHost.Reply("dr", "{\"pi\": 1}");
 		Assert.Equal("draw_request", TestHost.Label("MessageBoard/lblMessage"));
 		TestHost.Click("MessageBoard", "BtnNoClicked");
 		Assert.False(TestHost.LastSent("ga.dy").Params.GetBool("ac"));
 		TestHost.Wait(11);
-		Assert.Equal(1, SentCount("ga.dy"));
+		Assert.Equal(1, TestHost.SentCount("ga.dy"));
 
 		TestHost.Click("GameSFSController", "SendDrawRequest");
 		Assert.NotNull(TestHost.LastSent("ga.dr"));
@@ -129,7 +109,7 @@ public class GameSFSControllerTests
 	[Fact]
 	public void ARejoinFindsItsSavedDataAndReplaysTheServersActions()
 	{
-		GameController gc = StartOnlineGame();
+		GameController gc = TestHost.StartOnlineGame();
 		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 1, \"y\": 0}");
 		Assert.Equal(12, RejoinDataUtil.GetInt("lri"));
 		Assert.Equal("NR1", RejoinDataUtil.GetString("lgi"));
@@ -146,7 +126,7 @@ public class GameSFSControllerTests
 		SceneManager.LoadScene(GameUtil.SCENE_GAME);
 		TestHost.Wait(0.5f);
 		Assert.NotNull(TestHost.LastSent("ga.gd"));
-		TestHost.Reply("gd", "{" + Players + ", \"acs\": [\"f10\", \"f20\"]}");
+		TestHost.Reply("gd", "{" + TestHost.Players + ", \"acs\": [\"f10\", \"f20\"]}");
 
 		gc = TestHost.Find("Game").GetComponent<GameController>();
 		Assert.True(gc.GetGrid(1, 0).chess.IsFlipped);

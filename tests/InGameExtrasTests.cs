@@ -19,10 +19,6 @@ public class InGameExtrasTests
 		+ "\"ppi\": \"avatar_red\", \"con\": 5000, \"egg\": 1, \"bom\": 0, \"shi\": 0, \"tom\": 0, "
 		+ "\"zl\": [\"1#NR1#Leisure#Leisure#100#100#N#F\"]}}";
 
-	/// <summary>I am player 0 (Alice) against Ann; cell 8 (x 1, y 0) holds my Soldier.</summary>
-	const string Players = "{\"pid0\": \"18000123\", \"pnn0\": \"Alice\", \"pid1\": \"18000777\", \"pnn1\": \"Ann\", \"con18000777\": 3000, "
-		+ "\"ar\": [8,1,2,3,4,5,6,7,0,9,10,11,12,13,14,15,16,17,18,19,20,21,22,23,24,25,26,27,28,29,30,31]}";
-
 	/// <summary>Logged in, buddy list received, matched in the leisure room; <paramref name="before"/> runs on the fresh data.</summary>
 	static void StartOnlineGame(string login = Login, string buddies = "[]", Action before = null)
 	{
@@ -33,7 +29,7 @@ public class InGameExtrasTests
 		TestHost.Click("GUIMainMenu", "BtnLeisureRoom1Clicked");
 		TestHost.Reply("gr", "{\"con\": " + GameUtil.GetInstance().me.coins + "}");
 		TestHost.Event("ROOM_JOIN", "{\"room\": {\"id\": 12, \"name\": \"NR1_ab\"}}");
-		TestHost.Reply("ig", Players);
+		TestHost.Reply("ig", "{" + TestHost.Players + "}");
 		TestHost.Reply("sg", "{}");
 	}
 
@@ -43,11 +39,6 @@ public class InGameExtrasTests
 		TestHost.Click("DialogSinglePlayer", "ShowDialog");
 		TestHost.Click("DialogSinglePlayer", "BtnVSPlayerClicked");
 		TestHost.Click("GUIMainMenu", "BtnPlayLocallyClicked");
-	}
-
-	static int SentCount(string cmd)
-	{
-		return TestHost.Sent.OfType<ExtensionRequest>().Count(r => r.Command == cmd);
 	}
 
 	static bool Shown(string name)
@@ -125,7 +116,7 @@ public class InGameExtrasTests
 		Assert.Equal(4750, PrefsUtil.GetLong("cns"));
 		TestHost.Wait(1);
 		Assert.Equal(1, TestHost.LastSent("ga.bti").Params.GetInt("it"));
-		Assert.Equal(1, SentCount("ga.thi"));
+		Assert.Equal(1, TestHost.SentCount("ga.thi"));
 		TestHost.Reply("bti", "{\"it\": 1, \"ic\": 1}");
 		Assert.Equal("1", TestHost.Label("PlayerInfoController/lblPlayer1BombCount"));
 
@@ -150,9 +141,9 @@ public class InGameExtrasTests
 		TestHost.Click("ThrowItemController", "BtnThrowEggToRightPlayer");
 		TestHost.Click("ThrowItemController", "BtnThrowEggToRightPlayer");
 		TestHost.Wait(2);
-		Assert.Equal(1, SentCount("ga.bti"));
+		Assert.Equal(1, TestHost.SentCount("ga.bti"));
 		Assert.Equal(150, PrefsUtil.GetLong("cns"));
-		Assert.Equal(0, SentCount("ga.thi"));
+		Assert.Equal(0, TestHost.SentCount("ga.thi"));
 		Assert.Empty(Engine.Errors);
 	}
 

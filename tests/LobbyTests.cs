@@ -13,10 +13,6 @@ using Xunit;
 /// </summary>
 public class LobbyTests
 {
-	/// <summary>I am player 0 ("18000123"), the opponent Ann ("18000777", SmartFox user 7).</summary>
-	const string Players = "\"pid0\": \"18000123\", \"pnn0\": \"Alice\", \"pid1\": \"18000777\", \"pnn1\": \"Ann\", \"con18000777\": 3000, "
-		+ "\"ar\": [8,1,2,3,4,5,6,7,0,9,10,11,12,13,14,15,16,17,18,19,20,21,22,23,24,25,26,27,28,29,30,31]";
-
 	const string Ann = "{\"id\": 7, \"name\": \"18000777\"}";
 
 	/// <summary>Logged in with these coins; rooms NR1 (free), SR1 (100), SR2 (500, a high stake) and CR1 (100, cannon rules).</summary>
@@ -25,17 +21,6 @@ public class LobbyTests
 		TestHost.Start();
 		TestHost.Event("LOGIN", TestHost.LoginJson.Replace("\"con\": 5000", "\"con\": " + coins)
 			.Replace("#S#T\"]", "#S#T\", \"3#SR2#Ratio 500#Ratio 500#500#50#S#T\", \"4#CR1#Cannon#Cannon#100#10#C#T\"]"));
-	}
-
-	/// <summary>A quick match in the leisure room up to the first turn, in room 12 "NR1_ab".</summary>
-	static void StartOnlineGame()
-	{
-		TestHost.StartLoggedIn();
-		TestHost.Click("GUIMainMenu", "BtnLeisureRoom1Clicked");
-		TestHost.Reply("gr", "{\"con\": 5000}");
-		TestHost.Event("ROOM_JOIN", "{\"room\": {\"id\": 12, \"name\": \"NR1_ab\"}}");
-		TestHost.Reply("ig", "{" + Players + "}");
-		TestHost.Reply("sg", "{}");
 	}
 
 	/// <summary>The opponent resigns: the end dialog shows.</summary>
@@ -218,7 +203,7 @@ public class LobbyTests
 	[Fact]
 	public void AfterARestartWithin60SecondsTheMenuRejoinsTheLastRoom()
 	{
-		StartOnlineGame();
+		TestHost.StartOnlineGame();
 		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 1, \"y\": 0}");
 
 		Restart();
@@ -240,7 +225,7 @@ public class LobbyTests
 	[Fact]
 	public void ALostConnectionRejoinsFromTheMenuUnlessTheRoomIsGone()
 	{
-		StartOnlineGame();
+		TestHost.StartOnlineGame();
 		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 1, \"y\": 0}");
 		TestHost.Event("CONNECTION_LOST", "{\"reason\": \"idle\"}");
 		Assert.True(Shown("DialogConnectionLost"));
@@ -262,7 +247,7 @@ public class LobbyTests
 	[Fact]
 	public void AnEchoThatDoesNotFitTheBoardSendsThePlayerBackToRejoin()
 	{
-		StartOnlineGame();
+		TestHost.StartOnlineGame();
 		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 1, \"y\": 0}");
 		// The same flip again: the board here and the server's no longer agree.
 		TestHost.Reply("fc", "{\"pi\": 1, \"x\": 1, \"y\": 0}");
@@ -277,7 +262,7 @@ public class LobbyTests
 	[Fact]
 	public void ARematchIAskFirstOpensANewRoomAndSendsItToTheOpponent()
 	{
-		StartOnlineGame();
+		TestHost.StartOnlineGame();
 		OpponentResigns();
 		TestHost.Click("DialogEndedOnline", "BtnPlayAgainClicked");
 		Assert.Equal(1, TestHost.LastSent("ga.pgw").Params.GetInt("ui"));
@@ -298,14 +283,14 @@ public class LobbyTests
 		Assert.All(offers, m => Assert.Equal(room.Password, m.Params.GetUtfString("pw")));
 		Assert.Equal(30, offers[0].Params.GetInt("ri"));
 
-		TestHost.Reply("ig", "{" + Players + "}");
+		TestHost.Reply("ig", "{" + TestHost.Players + "}");
 		Assert.True(Shown("Game"));
 	}
 
 	[Fact]
 	public void ARematchTheOpponentAsksFirstJoinsTheRoomTheySend()
 	{
-		StartOnlineGame();
+		TestHost.StartOnlineGame();
 		OpponentResigns();
 		TestHost.Reply("pgw", "{\"pi\": 1, \"ui\": 7}");
 		Assert.True(Shown("DialogEndedOnline/imgPlayAgain"));
@@ -326,7 +311,7 @@ public class LobbyTests
 	[Fact]
 	public void PlayAgainIsClosedWhenTheOpponentLeavesAndAfterThreeGamesInARow()
 	{
-		StartOnlineGame();
+		TestHost.StartOnlineGame();
 		OpponentResigns();
 		TestHost.Reply("pgx", "{\"pi\": 1}");
 		Assert.Equal(0.5f, TestHost.Find("DialogEndedOnline/btnImgPlayAgain").GetComponent<UISprite>().alpha);
@@ -334,7 +319,7 @@ public class LobbyTests
 		Assert.Null(TestHost.LastSent("ga.pgw"));
 
 		// Three games against Ann, each a rematch: after the third no fourth is offered.
-		StartOnlineGame();
+		TestHost.StartOnlineGame();
 		for (int game = 1; game <= 3; game++)
 		{
 			OpponentResigns();
@@ -344,7 +329,7 @@ public class LobbyTests
 				TestHost.Reply("pgw", "{\"pi\": 1, \"ui\": 7}");
 				TestHost.Reply("gr", "{\"con\": 5000}");
 				TestHost.Event("ROOM_JOIN", "{\"room\": {\"id\": " + (30 + game) + ", \"name\": \"RNR1_" + game + "\"}}");
-				TestHost.Reply("ig", "{" + Players + "}");
+				TestHost.Reply("ig", "{" + TestHost.Players + "}");
 				TestHost.Reply("sg", "{}");
 			}
 		}

@@ -21,10 +21,6 @@ public class ShopCoinsTests
 		return new LocalApi(new Dictionary<string, string> { { Pcoins, body } });
 	}
 
-	/// <summary>Cell 8 holds my Soldier, cell 16 the opponent's (as in GameSFSControllerTests).</summary>
-	const string Players = "\"pid0\": \"18000123\", \"pnn0\": \"Alice\", \"pid1\": \"18000777\", \"pnn1\": \"Ann\", \"con18000777\": 3000, "
-		+ "\"ar\": [8,1,2,3,4,5,6,7,0,9,10,11,12,13,14,15,16,17,18,19,20,21,22,23,24,25,26,27,28,29,30,31]";
-
 	/// <summary>The login reply with this many coins and the given extra keys (e.g. "\"hps\": true").</summary>
 	static string Login(int coins, string extra = null)
 	{
@@ -111,7 +107,7 @@ public class ShopCoinsTests
 			TestHost.Click("GUIMainMenu", "BtnLeisureRoom1Clicked");
 			TestHost.Reply("gr", "{\"con\": 150}");
 			TestHost.Event("ROOM_JOIN", "{\"room\": {\"id\": 12, \"name\": \"NR1_ab\"}}");
-			TestHost.Reply("ig", "{" + Players + "}");
+			TestHost.Reply("ig", "{" + TestHost.Players + "}");
 			TestHost.Reply("sg", "{}");
 			TestHost.Click("Game", "BtnResignClicked");
 			TestHost.Click("MessageBoard", "BtnYesClicked");

@@ -22,6 +22,11 @@ public static class TestHost
         + "\"ppi\": \"avatar_red\", \"sv\": \"1.0\", \"ct\": 120, \"con\": 5000, \"rp\": 120, \"gre\": [10, 2, 3], "
         + "\"zl\": [\"1#NR1#Leisure#Leisure#0#10#N#T\", \"2#SR1#Ratio 100#Ratio 100#100#10#S#T\"]}}";
 
+    /// <summary>The "ig" players: I am player 0 (Alice) against Ann; cell 8 (x 1, y 0) holds my Soldier,
+    /// cell 16 (x 2, y 0) hers.</summary>
+    public const string Players = "\"pid0\": \"18000123\", \"pnn0\": \"Alice\", \"pid1\": \"18000777\", \"pnn1\": \"Ann\", \"con18000777\": 3000, "
+        + "\"ar\": [8,1,2,3,4,5,6,7,0,9,10,11,12,13,14,15,16,17,18,19,20,21,22,23,24,25,26,27,28,29,30,31]";
+
     /// <summary>Every request the game sent to the game server since the start.</summary>
     public static readonly List<IRequest> Sent = new List<IRequest>();
 
@@ -40,6 +45,18 @@ public static class TestHost
     {
         Start();
         Event("LOGIN", LoginJson);
+    }
+
+    /// <summary>Logged in, then a quick match in the leisure room up to the first turn, in room 12 "NR1_ab".</summary>
+    public static GameController StartOnlineGame()
+    {
+        StartLoggedIn();
+        Click("GUIMainMenu", "BtnLeisureRoom1Clicked");
+        Reply("gr", "{\"con\": 5000}");
+        Event("ROOM_JOIN", "{\"room\": {\"id\": 12, \"name\": \"NR1_ab\"}}");
+        Reply("ig", "{" + Players + "}");
+        Reply("sg", "{}");
+        return Find("Game").GetComponent<GameController>();
     }
 
     /// <summary>Clears everything a previous run left: objects, clock, saved data, static state.</summary>
@@ -142,5 +159,11 @@ public static class TestHost
     public static ExtensionRequest LastSent(string cmd)
     {
         return Sent.OfType<ExtensionRequest>().LastOrDefault(r => r.Command == cmd);
+    }
+
+    /// <summary>How many extension requests were sent with this command.</summary>
+    public static int SentCount(string cmd)
+    {
+        return Sent.OfType<ExtensionRequest>().Count(r => r.Command == cmd);
     }
 }
