@@ -51,9 +51,6 @@ public static class GameScene
         gc.panMenu.SetActive(false);
 
         PlayerInfoController info = gc.playerInfoController;
-        info.photoRed = new Texture2D(2, 2) { name = "photo_red" };
-        info.photoBlack = new Texture2D(2, 2) { name = "photo_black" };
-        info.photoGrey = new Texture2D(2, 2) { name = "photo_grey" };
         gc.chessEatenParent1.parent = info.EatenChesses1.transform;
         gc.chessEatenParent2.parent = info.EatenChesses2.transform;
         info.dialogReport.imgRadioBoxes = Scenes.Children<UISprite>(info.dialogReport.panNormal.transform, Scenes.Names("imgRadioBox", 4));

@@ -1205,7 +1205,6 @@ namespace Sfs2X.Entities.Match
     public class BoolMatch : IMatcher
     {
         public static readonly BoolMatch EQUALS = new BoolMatch("==");
-        public static readonly BoolMatch NOT_EQUALS = new BoolMatch("!=");
 
         private BoolMatch(string symbol) => Symbol = symbol;
 
@@ -1215,8 +1214,6 @@ namespace Sfs2X.Entities.Match
 
     public class NumberMatch : IMatcher
     {
-        public static readonly NumberMatch EQUALS = new NumberMatch("==");
-        public static readonly NumberMatch NOT_EQUALS = new NumberMatch("!=");
         public static readonly NumberMatch GREATER_THAN = new NumberMatch(">");
         public static readonly NumberMatch LESS_THAN = new NumberMatch("<");
 
@@ -1230,7 +1227,6 @@ namespace Sfs2X.Entities.Match
     {
         public static readonly StringMatch EQUALS = new StringMatch("==");
         public static readonly StringMatch NOT_EQUALS = new StringMatch("!=");
-        public static readonly StringMatch CONTAINS = new StringMatch("contains");
 
         private StringMatch(string symbol) => Symbol = symbol;
 

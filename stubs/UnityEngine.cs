@@ -242,11 +242,6 @@ namespace UnityEngine
             }
         }
 
-        public static void Destroy(Object obj, float t)
-        {
-            Destroy(obj);
-        }
-
         public static void DestroyImmediate(Object obj)
         {
             if (obj is null || obj.destroyed)
@@ -283,7 +278,6 @@ namespace UnityEngine
         /// <summary>Made by the engine stand-in in place of a prefab or scene object: GetComponent adds what is missing.</summary>
         public bool isPlaceholder;
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object")
         {
@@ -456,11 +450,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string t)
-        {
-            return tag == t;
-        }
-
         /// <summary>Active objects only, by name (or a path of names separated by '/').</summary>
         public static GameObject Find(string name)
         {
@@ -506,7 +495,6 @@ namespace UnityEngine
             go.activeSelfValue = source.activeSelfValue;
             go.isPlaceholder = source.isPlaceholder;
             go.tag = source.tag;
-            go.layer = source.layer;
             map[source] = go;
             map[source.transform] = go.transform;
             go.transform.localPosition = source.transform.localPosition;
@@ -639,11 +627,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledValue && owner != null && owner.activeInHierarchy; }
-        }
     }
 
     public class MonoBehaviour : Behaviour
@@ -746,12 +729,6 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)m.Invoke(this, null), methodName);
         }
 
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = FindMethod(GetType(), methodName, 1);
-            return StartCoroutine((IEnumerator)m.Invoke(this, new[] { value }), methodName);
-        }
-
         Coroutine StartCoroutine(IEnumerator routine, string methodName)
         {
             Coroutine c = new Coroutine(this, routine, methodName);
@@ -775,11 +752,6 @@ namespace UnityEngine
             Engine.Coroutines.Remove(routine);
         }
 
-        public void StopAllCoroutines()
-        {
-            Engine.Coroutines.RemoveAll(c => c.owner == this);
-        }
-
         public void Invoke(string methodName, float time)
         {
             Engine.Invokes.Add(new InvokeEntry { owner = this, method = methodName, due = Time.time + time });
@@ -790,19 +762,9 @@ namespace UnityEngine
             return Engine.Invokes.Any(i => i.owner == this && i.method == methodName);
         }
 
-        public void CancelInvoke()
-        {
-            Engine.Invokes.RemoveAll(i => i.owner == this);
-        }
-
         public void CancelInvoke(string methodName)
         {
             Engine.Invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
@@ -837,10 +799,6 @@ namespace UnityEngine
         {
             this.seconds = seconds;
         }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
     }
 
     /// <summary>A running coroutine: a stack of enumerators stepped once a frame on the engine clock.</summary>
@@ -1047,30 +1005,9 @@ namespace UnityEngine
             set { localRotation = Quaternion.Euler(value.x, value.y, value.z); }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value.x, value.y, value.z); }
-        }
-
-        public Quaternion rotation
-        {
-            get { return localRotation; }
-            set { localRotation = value; }
-        }
-
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             return point - position;
-        }
-
-        public void SetAsLastSibling()
-        {
-            if (parentValue != null)
-            {
-                parentValue.children.Remove(this);
-                parentValue.children.Add(this);
-            }
         }
     }
 
@@ -1220,30 +1157,6 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute
-    {
-        public TooltipAttribute(string tooltip)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute
-    {
-        public RangeAttribute(float min, float max)
-        {
-        }
-    }
-
     public struct Vector2
     {
         public float x;
@@ -1253,11 +1166,6 @@ namespace UnityEngine
         {
             this.x = x;
             this.y = y;
-        }
-
-        public static Vector2 zero
-        {
-            get { return new Vector2(0, 0); }
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b)
@@ -1311,12 +1219,6 @@ namespace UnityEngine
         public static Vector3 one
         {
             get { return new Vector3(1, 1, 1); }
-        }
-
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
-        {
-            t = Math.Clamp(t, 0f, 1f);
-            return a + (b - a) * t;
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b)
@@ -1433,12 +1335,8 @@ namespace UnityEngine
         public static Color black { get { return new Color(0, 0, 0); } }
         public static Color white { get { return new Color(1, 1, 1); } }
         public static Color red { get { return new Color(1, 0, 0); } }
-        public static Color green { get { return new Color(0, 1, 0); } }
-        public static Color yellow { get { return new Color(1, 0.92f, 0.016f); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
         public static Color grey { get { return gray; } }
-        public static Color clear { get { return new Color(0, 0, 0, 0); } }
-
         public static bool operator ==(Color x, Color y)
         {
             return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
@@ -1506,15 +1404,10 @@ namespace UnityEngine
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static int Abs(int v) { return Math.Abs(v); }
-        public static float Abs(float v) { return Math.Abs(v); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int Max(int a, int b) { return Math.Max(a, b); }
-        public static float Max(float a, float b) { return Math.Max(a, b); }
-        public static int Min(int a, int b) { return Math.Min(a, b); }
-        public static float Min(float a, float b) { return Math.Min(a, b); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-        public static float Clamp01(float f) { return Math.Clamp(f, 0f, 1f); }
     }
 
     public static class Random
@@ -1535,13 +1428,7 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         LinuxPlayer,
-        WindowsPlayer,
-        OSXPlayer,
-        Android,
-        IPhonePlayer,
-        WindowsEditor,
-        OSXEditor,
-        LinuxEditor
+        Android
     }
 
     public enum NetworkReachability
@@ -1749,7 +1636,6 @@ namespace UnityEngine
         // As placed in a scene, the source holds a clip: a blank placeholder until the game sets one.
         public AudioClip clip { get; set; } = new AudioClip();
         public float volume { get; set; } = 1;
-        public bool loop { get; set; }
         public bool isPlaying { get; private set; }
 
         public void Play()
