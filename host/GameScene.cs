@@ -23,21 +23,31 @@ public static class GameScene
         GameObject camera = Scenes.Root("Camera", typeof(Camera));
         GameObject history = Scenes.Root("HistoryController", typeof(HistoryController));
         GameObject playerInfo = Scenes.Root("PlayerInfoController", typeof(PlayerInfoController));
-        FillBoard(game.GetComponent<GameController>());
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        FillBoard(game.GetComponent<GameController>(), prefabs);
         DialogChat chat = sfs.GetComponent<GameSFSController>().dialogChat;
         chat.imgEmotions = Scenes.Children<UISprite>(chat.tabEmotions.transform, Scenes.Names("imgEmotion", 32));
+        // Six rows of two sentences, as DialogChat.SentenceClicked lays them out.
+        chat.lblSentences = Scenes.Children<UILabel>(chat.tabSentences.transform, Scenes.Names("lblSentence", 12));
         Scenes.Object("DialogChatInput", chat.tabChat.transform, typeof(DialogChatInput));
-        Scenes.Object("ThrowItemController", playerInfo.transform, typeof(ThrowItemController));
+        ThrowItemController thrower = Scenes.Object("ThrowItemController", playerInfo.transform, typeof(ThrowItemController)).GetComponent<ThrowItemController>();
+        thrower.eggPrefab.AddComponent<ThrowEggEffect>();
+        thrower.bombPrefab.AddComponent<ThrowBombEffect>();
+        thrower.shitPrefab.AddComponent<ThrowShitEffect>();
+        thrower.tomatoPrefab.AddComponent<ThrowTomatoEffect>();
+        foreach (GameObject prefab in new[] { thrower.eggPrefab, thrower.bombPrefab, thrower.shitPrefab, thrower.tomatoPrefab })
+        {
+            prefab.transform.parent = prefabs.transform;
+        }
         DialogBankruptPackPromotion packs = sfs.GetComponent<GameSFSController>().dialogEndedOnline.dialogBankrupPackPromotion;
         packs.shopItemControllers = Scenes.Children<ShopItemController>(packs.transform, "pack0", "pack1");
         Scenes.Activate(camera, game, sfs, history, playerInfo);
     }
 
     /// <summary>The prefabs (kept under an inactive root, as assets), the rows and the hidden panels.</summary>
-    static void FillBoard(GameController gc)
+    static void FillBoard(GameController gc, GameObject prefabs)
     {
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
         foreach (GameObject prefab in new[] { gc.chessPrefab, gc.chessEatenPrefab })
         {
             prefab.transform.parent = prefabs.transform;
@@ -62,6 +72,8 @@ public static class GameScene
         ended.dialogReportGame.imgScoreArr = Scenes.Children<UISprite>(ended.dialogReportGame.transform, Scenes.Names("imgScore", 5));
         ended.dialogReportGame.imgProblemArr = Scenes.Children<UISprite>(ended.dialogReportGame.transform, Scenes.Names("imgProblem", 3));
         ended.dialogReportPlayer.imgProblemArr = Scenes.Children<UISprite>(ended.dialogReportPlayer.transform, Scenes.Names("imgProblem", 4));
+        ended.dialogRankChange.imgStarArr = Scenes.Children<UISprite>(ended.dialogRankChange.transform, Scenes.Names("imgStar", 5));
+        ended.dialogRankChange.lblStarArr = Scenes.Children<UILabel>(ended.dialogRankChange.transform, Scenes.Names("lblStar", 5));
 
         ChessEatenController tally = gc.chessEatenController;
         tally.chessEatenChess = Scenes.Children<ChessEatenChess>(tally.transform, Scenes.Names("chess", Slots.Length));

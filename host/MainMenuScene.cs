@@ -220,6 +220,9 @@ public static class MainMenuScene
         settings.imgText = Scenes.Children<UISprite>(settings.transform, Scenes.Names("imgText", 3));
         settings.imgRankStarArr = Scenes.Children<UISprite>(settings.transform, Scenes.Names("imgRankStar", 5));
         settings.settingRows = Scenes.Children(settings.settingsRowsParent, "1_Language", "2_Vibrate", "3_Chat");
+        // GUISettings.CreateAchievementList looks up the item's parts by name.
+        Scenes.Children<UILabel>(settings.itemAchievementPrefab.transform, "LblName");
+        Scenes.Children<UISprite>(settings.itemAchievementPrefab.transform, "ImgStatus");
 
         GUIFriends friends = Find<GUIFriends>();
         friends.panels = Scenes.Children(friends.transform, Scenes.Names("panel", 2));

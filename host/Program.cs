@@ -65,6 +65,9 @@ public static class Commands
             case "click":
                 Click(words[0], words[1], words.Skip(2).ToArray());
                 break;
+            case "tap":
+                Tap(words[0], float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+                break;
             case "type":
                 Type(words[0], rest.Substring(words[0].Length).Trim());
                 break;
@@ -157,6 +160,16 @@ public static class Commands
             }
         }
         throw new ArgumentException("no public " + method + " with " + args.Length + " argument(s) on " + objectName);
+    }
+
+    /// <summary>
+    /// A tap on the named object at world position (x, y): NGUI's last touch position is set, then the
+    /// object's click listeners run.
+    /// </summary>
+    public static void Tap(string objectName, float x, float y)
+    {
+        UICamera.lastWorldPosition = new Vector3(x, y, 0);
+        Own<UIEventListener>(FindObject(objectName))?.OnClick();
     }
 
     /// <summary>

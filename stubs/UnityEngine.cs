@@ -810,6 +810,7 @@ namespace UnityEngine
         private float waitUntil = -1;
         private Coroutine waitFor;
         private CustomYieldInstruction waitCustom;
+        private int waitFrame;
         internal bool finished;
         private bool stepping;
 
@@ -839,7 +840,7 @@ namespace UnityEngine
             {
                 return;
             }
-            if (waitCustom != null && waitCustom.keepWaiting)
+            if (waitCustom != null && (waitCustom.keepWaiting || Time.frameCount < waitFrame))
             {
                 return;
             }
@@ -885,9 +886,11 @@ namespace UnityEngine
                     }
                     if (y is CustomYieldInstruction custom)
                     {
-                        if (custom.keepWaiting)
+                        // A WWW, as in Unity, resumes no earlier than the next frame.
+                        if (custom.keepWaiting || custom is WWW)
                         {
                             waitCustom = custom;
+                            waitFrame = Time.frameCount + 1;
                             return;
                         }
                         continue;

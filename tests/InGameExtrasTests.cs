@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using Sfs2X.Requests;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
@@ -19,8 +18,11 @@ public class InGameExtrasTests
 		+ "\"ppi\": \"avatar_red\", \"con\": 5000, \"egg\": 1, \"bom\": 0, \"shi\": 0, \"tom\": 0, "
 		+ "\"zl\": [\"1#NR1#Leisure#Leisure#100#100#N#F\"]}}";
 
-	/// <summary>Logged in, buddy list received, matched in the leisure room; <paramref name="before"/> runs on the fresh data.</summary>
-	static void StartOnlineGame(string login = Login, string buddies = "[]", Action before = null)
+	/// <summary>
+	/// Logged in, buddy list received, matched in the leisure room; <paramref name="before"/> runs on the
+	/// fresh data, <paramref name="gameKeys"/> (", key: value") are added to the game's start.
+	/// </summary>
+	static void StartOnlineGame(string login = Login, string buddies = "[]", Action before = null, string gameKeys = "")
 	{
 		TestHost.Start();
 		before?.Invoke();
@@ -29,7 +31,7 @@ public class InGameExtrasTests
 		TestHost.Click("GUIMainMenu", "BtnLeisureRoom1Clicked");
 		TestHost.Reply("gr", "{\"con\": " + GameUtil.GetInstance().me.coins + "}");
 		TestHost.Event("ROOM_JOIN", "{\"room\": {\"id\": 12, \"name\": \"NR1_ab\"}}");
-		TestHost.Reply("ig", "{" + TestHost.Players + "}");
+		TestHost.Reply("ig", "{" + TestHost.Players + gameKeys + "}");
 		TestHost.Reply("sg", "{}");
 	}
 
@@ -268,12 +270,13 @@ public class InGameExtrasTests
 		Assert.Equal("Best game", HistoryPrefsUtil.GetString("History2Name"));
 		Assert.Equal(HistoryPrefsUtil.GetStringList("HistoryNow"), HistoryPrefsUtil.GetStringList("History2"));
 
-		// Later, the saved records in the replay screen (no present class opens it from the menu).
+		// Later, the saved records opened from Settings' Record button.
 		TestHost.Click("Game", "BtnBackClicked");
-		GameUtil.GetInstance().isReplay = true;
-		GameUtil.GetInstance().replayId = 2;
-		SceneManager.LoadScene(GameUtil.SCENE_GAME);
+		TestHost.Click("GUIMainMenu", "BtnSettingsClicked");
+		TestHost.Click("GUISettings", "BtnRecordClicked");
+		TestHost.Click("DialogGameRecord", "BtnOpenRecordsClicked");
 		TestHost.Wait(0.5f);
+		Assert.Equal(-20f, TestHost.Find("HistoryController/replayBoard").transform.localPosition.x);
 		Assert.Equal("Best game", TestHost.Label("HistoryController/lblRecord2"));
 		TestHost.Click("HistoryController", "OnLoadRecord2Clicked");
 		Assert.Equal("3", TestHost.Label("HistoryController/lblStepTotal"));
@@ -309,6 +312,36 @@ public class InGameExtrasTests
 		TestHost.Click("HistoryController", "OnReplayNextClicked");
 		Assert.True(Shown("HistoryController/replay"));
 		Assert.Empty(Engine.Errors);
+	}
+
+	/// <summary>A win from 123 rank points (2 stars of rank 3) to 124 (3 stars): the result, then the rank change.</summary>
+	[Fact]
+	public void AWinThatAddsARankStarShowsTheResultThenTheRankChange()
+	{
+		StartOnlineGame(gameKeys: ", \"rp18000123\": 123");
+		TestHost.Reply("rs", "{\"pi\": 1}");
+		TestHost.Wait(1);
+		Assert.Equal("resigned_opp", TestHost.Label("DialogEndedOnline/lblMessage"));
+		Assert.Equal("+1", TestHost.Label("DialogEndedOnline/lblRankPointChange"));
+		Assert.True(Shown("DialogRankChange"));
+		TestHost.Wait(2);
+		Assert.Equal("24/80", TestHost.Label("DialogRankChange/lblRankPoints"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	/// <summary>Losing by leaving the game sends a game report on its own, after 2 s.</summary>
+	[Fact]
+	public void LosingByLeavingSendsAGameReport()
+	{
+		using (LocalApi api = new LocalApi(new Dictionary<string, string> { { "/dark_chess/save_report_game.php", "1" } }))
+		{
+			StartOnlineGame();
+			TestHost.Reply("pe", "{\"pi\": 0}");
+			Assert.Equal("exited", TestHost.Label("DialogEndedOnline/lblMessage"));
+			Assert.Empty(api.Forms("/dark_chess/save_report_game.php"));
+			TestHost.Wait(3);
+			Assert.Equal("1", api.Forms("/dark_chess/save_report_game.php").Single()["p3"]);
+		}
 	}
 
 	[Fact]

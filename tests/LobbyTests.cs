@@ -223,6 +223,23 @@ public class LobbyTests
 	}
 
 	[Fact]
+	public void ARejoinRefusedForGoodLeavesTheMenuWithoutTheGate()
+	{
+		TestHost.StartOnlineGame();
+		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 1, \"y\": 0}");
+
+		TestHost.Event("CONNECTION_LOST", "{\"reason\": \"idle\"}");
+		TestHost.Click("DialogConnectionLost", "BtnYesClicked");
+		TestHost.Wait(1);
+		TestHost.Event("LOGIN", TestHost.LoginJson);
+		TestHost.Event("ROOM_FIND_RESULT", "{\"rooms\": [{\"id\": 12, \"name\": \"NR1_ab\"}]}");
+		TestHost.Event("ROOM_JOIN_ERROR", "{\"errorCode\": 20}");
+		Assert.Equal(-1, RejoinDataUtil.GetInt("lri", -1));
+		Assert.True(Shown("GUIMainMenu"));
+		Assert.False(Shown("GUIGate"));
+	}
+
+	[Fact]
 	public void ALostConnectionRejoinsFromTheMenuUnlessTheRoomIsGone()
 	{
 		TestHost.StartOnlineGame();

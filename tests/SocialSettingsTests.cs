@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Sfs2X.Entities.Data;
@@ -50,8 +51,7 @@ public class SocialSettingsTests
 	/// <summary>A tap on a settings row, on its left (x -50) or right (x 150) half.</summary>
 	static void TapRow(string row, float x)
 	{
-		UICamera.lastWorldPosition = TestHost.Find("GUISettings/settingsRowsParent").transform.position + new Vector3(x, 0, 0);
-		TestHost.Click("GUISettings/settingsRowsParent/" + row, "OnClick");
+		TestHost.Run("tap GUISettings/settingsRowsParent/" + row + " " + x + " 0");
 	}
 
 	/// <summary>Job 28: the tenth win in a row shows its toast once and is kept as achieved.</summary>
@@ -198,10 +198,7 @@ public class SocialSettingsTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	/// <summary>
-	/// Section 3: Confirm keeps a language the player did not touch. Fails now: GUISettings.targetLanguageCode
-	/// starts as Traditional Chinese and RefreshSettings never sets it (fix: RefreshSettings copies it).
-	/// </summary>
+	/// <summary>Section 3: Confirm keeps a language the player did not touch.</summary>
 	[Fact]
 	public void ConfirmKeepsTheLanguageWhenAnotherRowChanged()
 	{
@@ -212,6 +209,38 @@ public class SocialSettingsTests
 		TapRow("2_Vibrate", 150);
 		TestHost.Click("GUISettings", "BtnConfirmClicked");
 		Assert.Equal("SimplifiedChinese", Localization.language);
+	}
+
+	/// <summary>Job 34: the personal info and the earned achievements show; Confirm checks the name, then sends and saves a change.</summary>
+	[Fact]
+	public void ThePersonalInfoIsShownCheckedAndSavedOnConfirm()
+	{
+		using (LocalApi api = new LocalApi(new Dictionary<string, string> { { "/dark_chess/update_pinfo.php", "{\"updated\": \"1\"}" } }))
+		{
+			LogIn();
+			int earned = AchievementUtil.GetInstance().personalAchievements[0];
+			PrefsUtil.SaveIntegerArray("acc", new[] { earned });
+			TestHost.Click("GUIMainMenu", "BtnSettingsClicked");
+			Assert.Equal("Alice", TestHost.Label("GUISettings/lblNickname"));
+			Assert.Equal("18000123", TestHost.Label("GUISettings/lblID"));
+			Assert.Equal("5,000", TestHost.Label("GUISettings/lblCoins"));
+			Assert.Equal("radio_on", TestHost.Find("GUISettings/btnFemaleBG").GetComponent<UISprite>().spriteName);
+			UISprite firstTick = TestHost.Find("GUISettings/achievementParent").GetComponentsInChildren<UISprite>(true).First(s => s.name == "ImgStatus");
+			Assert.Equal("tick_2", firstTick.spriteName);
+
+			UILabel name = TestHost.Find("GUISettings/lblNickname").GetComponent<UILabel>();
+			name.text = "ABCDEFGHIJKLMNOP";
+			TestHost.Click("GUISettings", "BtnConfirmClicked");
+			Assert.Equal("nickname_too_long", TestHost.Label("DialogMenuMessage/lblMessage"));
+			Assert.DoesNotContain(api.Asked, a => a.Contains("update_pinfo"));
+
+			name.text = "Alice";
+			TestHost.Click("GUISettings", "BtnMaleClicked");
+			TestHost.Click("GUISettings", "BtnConfirmClicked");
+			Assert.Contains("/dark_chess/update_pinfo.php?i=18000123&n=Alice&s=M&v=86", api.Asked);
+			Assert.Equal("M", PrefsUtil.GetString("sx"));
+			Assert.Equal("update_succeed", TestHost.Label("DialogMenuMessage/lblMessage"));
+		}
 	}
 
 	/// <summary>Job 35: the second win today offers the rate dialog; "No" then "Yes" writes the feedback mail.</summary>

@@ -103,6 +103,8 @@ public class DialogEndedOnline : MonoBehaviour
             StartCoroutine(LeaveRoomLater());
         }
 
+        SetGameResult();
+
         hasReportedPlayer = RejoinDataUtil.GetBool("hr", false, false);
         if (hasReportedPlayer)
         {
@@ -136,8 +138,6 @@ public class DialogEndedOnline : MonoBehaviour
         {
             gameSFSController.dialogChat.gameObject.SetActive(false);
         }
-
-        SetGameResult();
     }
 
 

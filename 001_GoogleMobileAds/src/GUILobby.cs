@@ -457,6 +457,10 @@ public class GUILobby : MonoBehaviour {
                 {
 					this.gameUtil.GoToPage(gameObject, guiRooms.gameObject, GamePage.Rooms);
 				}
+				if (guiGate.gameObject.activeInHierarchy)
+				{
+					guiGate.HideGate(true);
+				}
 			}
 		}
 		else

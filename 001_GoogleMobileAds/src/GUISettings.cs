@@ -142,7 +142,8 @@ public class GUISettings : GUIBase
 	}
 
 	/// <summary>
-	/// Only the settings tab reloads its values here; the other tabs keep whatever was last shown.
+	/// The personal info and the achievement list are reloaded each time; the settings tab only
+	/// when it is the one shown.
 	/// </summary>
 	void SetThingsOnEnable()
 	{
@@ -150,6 +151,9 @@ public class GUISettings : GUIBase
 		
 		if(tabId==0)
 			RefreshSettings();
+
+		RefreshPersonalInfo();
+		RefreshAchievements();
 	}
 
 	void Update()
@@ -165,6 +169,7 @@ public class GUISettings : GUIBase
 		currentNickname = PrefsUtil.GetString("nn");
 		lblNickname.text = currentNickname;
 
+		userId = gameUtil.GetMySavedId();
 		lblID.text = userId;
 
 		lblRecords.text = gameUtil.GetRecordsTextFromSave(lblWinRate);
@@ -891,7 +896,7 @@ public class GUISettings : GUIBase
         }
         else
         {
-            GoToMainMenu();
+            UpdatePersonalInfo();
         }
 
         // Language is also applied immediately on click, so this only matters when the current
@@ -913,7 +918,8 @@ public class GUISettings : GUIBase
 		audioUtil.PlayBGMusic(bgAudio);
 
 		// With an active punishment the message dialog is shown first and the page switch is
-		// deferred until after the settings are saved, so both paths leave the screen.
+		// deferred until after the settings are saved; otherwise UpdatePersonalInfo leaves the
+		// screen once the personal info is unchanged or saved.
 		if(hoursRemainOfPunishment > 0)
 			GoToMainMenu();
     }

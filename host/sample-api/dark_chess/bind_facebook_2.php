@@ -1,0 +1,1 @@
+{"status":"N","pid":"18000123","name":"Alice","photo_id":0}
