@@ -1570,16 +1570,43 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>A PNG is decoded to its size and pixels (bottom row first, as in Unity); other bytes are only kept.</summary>
         public bool LoadImage(byte[] data)
         {
             encoded = data;
+            if (data.Length < 8 || data[0] != 0x89 || data[1] != (byte)'P')
+            {
+                return true;
+            }
+            BigGustave.Png png = BigGustave.Png.Open(data);
+            width = png.Width;
+            height = png.Height;
+            pixels = new Color[width * height];
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    BigGustave.Pixel p = png.GetPixel(x, y);
+                    pixels[(height - 1 - y) * width + x] = new Color(p.R / 255f, p.G / 255f, p.B / 255f, p.A / 255f);
+                }
+            }
             return true;
         }
 
-        /// <summary>The bytes the texture was loaded from; the stand-in keeps them rather than decoding the image.</summary>
+        /// <summary>The bytes the texture was loaded from, until its pixels are changed; then its pixels as a PNG.</summary>
         public byte[] EncodeToPNG()
         {
-            return encoded ?? new byte[0];
+            if (encoded == null)
+            {
+                BigGustave.PngBuilder builder = BigGustave.PngBuilder.Create(width, height, true);
+                for (int i = 0; i < pixels.Length; i++)
+                {
+                    Color c = pixels[i];
+                    builder.SetPixel(new BigGustave.Pixel((byte)(c.r * 255f + 0.5f), (byte)(c.g * 255f + 0.5f), (byte)(c.b * 255f + 0.5f), (byte)(c.a * 255f + 0.5f), false), i % width, height - 1 - i / width);
+                }
+                encoded = builder.Save();
+            }
+            return encoded;
         }
     }
 
@@ -1723,8 +1750,8 @@ namespace UnityEngine
     }
 
     /// <summary>Real HTTP, but the scheme and host of the URL are replaced by GAME_API_BASE; with no setting
-    /// the request ends in an error as when offline. The engine waits for the answer before it resumes a
-    /// coroutine that yields on it, so a run is the same whatever the network's speed.</summary>
+    /// the request ends in an error as when offline. A file:// URL reads that file. The engine waits for the
+    /// answer before it resumes a coroutine that yields on it, so a run is the same whatever the network's speed.</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
@@ -1741,8 +1768,14 @@ namespace UnityEngine
         {
             this.url = url;
             string target = Redirect(url);
-            Console.WriteLine("[www] " + (form == null ? "GET " : "POST ") + url + (target == null ? " (no GAME_API_BASE: offline)" : ""));
+            bool isFile = url.StartsWith("file://");
+            Console.WriteLine("[www] " + (form == null ? "GET " : "POST ") + url + (target == null && !isFile ? " (no GAME_API_BASE: offline)" : ""));
             Requested?.Invoke(url);
+            if (isFile)
+            {
+                task = System.Threading.Tasks.Task.Run(() => File.ReadAllBytes(url.Substring("file://".Length)));
+                return;
+            }
             if (target == null)
             {
                 errorText = "Cannot resolve destination host";

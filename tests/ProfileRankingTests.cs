@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -50,6 +51,30 @@ public class ProfileRankingTests
 			TestHost.Click("GUIMainMenu", "BtnProfileClicked");
 			Assert.Equal(2, Rows("GUIProfile/gridGameRecords").Length);
 			Assert.Equal("1win 1lose 0draw", TestHost.Label("GUIProfile/lblTotalRecords"));
+			Assert.Empty(Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void APickedPhotoIsUploadedSavedScaledAndReloadedOnTheMainMenu()
+	{
+		using (LocalApi api = new LocalApi(new Dictionary<string, string> { { "/dark_chess/get_photo.php", "4" }, { "/dark_chess/save_photo.php", "" } }))
+		{
+			TestHost.StartLoggedIn();
+			TestHost.Click("GUIMainMenu", "BtnProfileClicked");
+			string picked = Path.Combine(Application.persistentDataPath, "picked.png");
+			File.WriteAllBytes(picked, BigGustave.PngBuilder.Create(400, 300, false).Save());
+			TestHost.Click("GUIProfile", "OnPhotoPicked", picked);
+
+			// The photo id is my id and get_photo.php's number; the upload carries the PNG.
+			Assert.Contains(api.Asked, a => a.StartsWith("/dark_chess/save_photo.php ") && a.Contains("18000123_4.png") && a.Contains("IHDR"));
+			BigGustave.Png saved = BigGustave.Png.Open(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "photo", ".18000123_4.png")));
+			Assert.Equal(new[] { 200, 200 }, new[] { saved.Width, saved.Height });
+			Assert.Equal(200, TestHost.Find("GUIProfile/imgPhoto").GetComponent<UITexture>().mainTexture.width);
+
+			TestHost.Click("GUIProfile", "BtnBackClicked");
+			Texture menuPhoto = TestHost.Find("GUIMainMenu/imgPhoto").GetComponent<UITexture>().mainTexture;
+			Assert.Equal(new[] { 200, 200 }, new[] { menuPhoto.width, menuPhoto.height });
 			Assert.Empty(Engine.Errors);
 		}
 	}

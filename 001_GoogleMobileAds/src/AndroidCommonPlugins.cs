@@ -3,13 +3,16 @@ using System;
 
 /// <summary>
 /// Lazy singleton over the device's common Java helper (connection check, country code, share,
-/// clipboard, vibration). Off Android the Java references stay null and every call is a no-op that
-/// returns the empty value. GetInstance never returns null.
+/// clipboard, vibration, photo picker). Off Android the Java references stay null and every call is a
+/// no-op that returns the empty value. GetInstance never returns null.
 /// </summary>
 public class AndroidCommonPlugins
 {
     // The Java class is not named anywhere else in the code.
     private const string JavaClassName = "com.quatevio.common.AndroidCommonPlugins";
+    // Nor is the picker's method: it opens the device's picture chooser and answers, through
+    // UnitySendMessage, the named method on the named object with the picked file's path.
+    private const string PickPhotoMethodName = "pickPhoto";
 
     private AndroidCommonPlugins()
     {
@@ -83,6 +86,14 @@ public class AndroidCommonPlugins
         if (Ready())
         {
             plugin.Call("vibrate", context, milliseconds);
+        }
+    }
+
+    public void PickPhoto(string objectName, string methodName)
+    {
+        if (Ready())
+        {
+            plugin.Call(PickPhotoMethodName, context, objectName, methodName);
         }
     }
 }

@@ -5,7 +5,8 @@ using SimpleJSON;
 
 /// <summary>
 /// The profile page. Each time it is shown it loads the player's recent online games from the web
-/// API, makes one record row per game and shows the totals of those games.
+/// API, makes one record row per game and shows the totals of those games. It shows the player's
+/// photo, which a tap changes to a picture picked on the device.
 /// </summary>
 public class GUIProfile : GUIBase {
 	public GUIMainMenu guiMainMenu;
@@ -17,6 +18,7 @@ public class GUIProfile : GUIBase {
 	public UILabel lblTotalRecords;
 	public UILabel lblTotalCoinChange;
 	public UILabel lblTotalRankPointChange;
+	public UITexture imgPhoto;
 
 	private List<ItemGameRecordController> recordItemList = new List<ItemGameRecordController>();
 
@@ -29,6 +31,7 @@ public class GUIProfile : GUIBase {
 	public int TotalRankPointChange { get; set; }
 
 	void OnEnable() {
+		imgPhoto.mainTexture = guiMainMenu.imgPhoto.mainTexture;
 		StartCoroutine(LoadGameRecords());
 	}
 
@@ -147,6 +150,24 @@ public class GUIProfile : GUIBase {
 	/// </summary>
 	public void BtnInfoClicked(string date, string status, Color statusColor, string zone, string coinStr, string reason, long opponentID, int duration, bool isMeP1, long myRankPoint, int myRankPointChange, int itemIndex, string zoneCode) {
 		dialogGameRecordDetail.Show(date, status, statusColor, zone, coinStr, reason, opponentID, duration, isMeP1, myRankPoint, myRankPointChange, itemIndex, zoneCode);
+	}
+
+	/// <summary>
+	/// The photo's tap: asks the device for a picture; the picker answers with OnPhotoPicked. Off
+	/// Android nothing happens.
+	/// </summary>
+	public void BtnPhotoClicked() {
+		audioUtil.PlayButtonClickSound();
+		AndroidCommonPlugins.GetInstance().PickPhoto(gameObject.name, "OnPhotoPicked");
+	}
+
+	/// <summary>
+	/// The picked picture's file: shown here scaled, saved and uploaded as my new photo; the main
+	/// menu reloads my photo when it is shown again.
+	/// </summary>
+	public void OnPhotoPicked(string path) {
+		StartCoroutine(APIUtil.GetInstance().LoadPhotoFromFileWithRealPath(imgPhoto, path));
+		HasChangedPhoto = true;
 	}
 
 	protected override IEnumerator BtnBackClickedCoroutine() {
