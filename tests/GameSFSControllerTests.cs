@@ -15,6 +15,90 @@ public class GameSFSControllerTests
 		TestHost.Click("Game", "OnCellClicked", x.ToString(), y.ToString());
 	}
 
+	/// <summary>Login "br" gives the Horse ratio 3, the others 1.</summary>
+	const string RatioLogin = "\"br\": \"1,1,3,1,1,1,1\", \"con\": 5000";
+
+	/// <summary>As TestHost.StartOnlineGame, in the ratio room SR1 (base 10); cells (0,0) and (2,7) hold a Horse of each side.</summary>
+	static void StartRatioGame()
+	{
+		TestHost.Start();
+		TestHost.Event("LOGIN", TestHost.LoginJson.Replace("\"con\": 5000", RatioLogin));
+		TestHost.Click("GUIMainMenu", "BtnRatioRoom1Clicked");
+		TestHost.Reply("gr", "{\"con\": 5000}");
+		TestHost.Event("ROOM_JOIN", "{\"room\": {\"id\": 12, \"name\": \"SR1_ab\"}}");
+		TestHost.Reply("ig", "{" + TestHost.Players + "}");
+		TestHost.Reply("sg", "{}");
+	}
+
+	static void OpponentResigns()
+	{
+		TestHost.Reply("rs", "{\"pi\": 1}");
+		TestHost.Wait(1);
+	}
+
+	[Fact]
+	public void InARatioRoomBothFirstFlipsFixTheBetRatio()
+	{
+		StartRatioGame();
+		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 0, \"y\": 0}");
+		Assert.Null(TestHost.LastSent("ga.sb"));
+		TestHost.Reply("fc", "{\"pi\": 1, \"x\": 2, \"y\": 7}");
+		Assert.True(TestHost.Find("DialogBetRatio").activeInHierarchy);
+		Assert.True(TestHost.Find("EffectChessSameType").activeInHierarchy);
+		Assert.Equal(9, TestHost.LastSent("ga.sb").Params.GetInt("br"));
+
+		OpponentResigns();
+		Assert.Equal("+81", TestHost.Label("DialogEndedOnline/lblP1Result"));
+		Assert.Equal("-90", TestHost.Label("DialogEndedOnline/lblP2Result"));
+	}
+
+	[Fact]
+	public void MyTurnsRunningOutPassThemAndEndTheGameByTime()
+	{
+		GameController gc = TestHost.StartOnlineGame();
+		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 1, \"y\": 0}");
+		TestHost.Click("Game", "BtnPassClicked");
+		Assert.False(gc.messageBoard.IsShowingPassDialog);
+		TestHost.Reply("fc", "{\"pi\": 1, \"x\": 2, \"y\": 0}");
+		TestHost.Click("Game", "BtnPassClicked");
+		Assert.True(gc.messageBoard.IsShowingPassDialog);
+
+		for (int i = 1; i <= GameSFSController.AUTO_PASS_LIMIT; i++)
+		{
+			TestHost.Wait(GameSFSController.TURN_SECONDS - 2);
+			Assert.True(gc.gameSFSController.asCountDown.isPlaying);
+			TestHost.Wait(2);
+			Assert.True(TestHost.LastSent("ga.pa").Params.GetBool("ap"));
+			Assert.Equal(i, TestHost.SentCount("ga.pa"));
+			TestHost.Reply("pa", "{\"pi\": 0}");
+			TestHost.Reply("pa", "{\"pi\": 1}");
+		}
+		Assert.False(gc.messageBoard.IsShowingPassDialog);
+		Assert.Equal(1, TestHost.SentCount("ga.ht"));
+
+		TestHost.Reply("ht", "{\"pi\": 0}");
+		TestHost.Wait(1);
+		Assert.Equal("times_up", TestHost.Label("DialogEndedOnline/lblMessage"));
+	}
+
+	[Fact]
+	public void AfterARestartTheRejoinedGameSettlesWithTheRoomsBaseAndRatio()
+	{
+		StartRatioGame();
+		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 0, \"y\": 0}");
+		TestHost.Reply("fc", "{\"pi\": 1, \"x\": 2, \"y\": 7}");
+
+		TestHost.Restart();
+		TestHost.Event("LOGIN", TestHost.LoginJson.Replace("\"con\": 5000", RatioLogin));
+		TestHost.Event("ROOM_FIND_RESULT", "{\"rooms\": [{\"id\": 12, \"name\": \"SR1_ab\"}]}");
+		TestHost.Event("ROOM_JOIN", "{\"room\": {\"id\": 12, \"name\": \"SR1_ab\"}}");
+		TestHost.Reply("gd", "{" + TestHost.Players + ", \"acs\": [\"f00\", \"f27\"]}");
+
+		OpponentResigns();
+		Assert.Equal("+81", TestHost.Label("DialogEndedOnline/lblP1Result"));
+		Assert.Equal("-90", TestHost.Label("DialogEndedOnline/lblP2Result"));
+	}
+
 	[Fact]
 	public void AnOnlineGameRunsOnTheServersRepliesToItsEnd()
 	{

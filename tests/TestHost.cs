@@ -59,6 +59,16 @@ public static class TestHost
         return Find("Game").GetComponent<GameController>();
     }
 
+    /// <summary>The app closed and opened again on the same data folder: MainMenu up, its login sent.</summary>
+    public static void Restart()
+    {
+        string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+        Reset();
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+        SceneManager.LoadScene(GameUtil.SCENE_MAIN_MENU);
+        Engine.RunFor(1f);
+    }
+
     /// <summary>Clears everything a previous run left: objects, clock, saved data, static state.</summary>
     public static void Reset()
     {

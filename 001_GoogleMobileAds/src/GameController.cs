@@ -518,9 +518,9 @@ public class GameController : MonoBehaviour {
 		}
 	}
 
-	/// <summary>Only once colours are known, so that the first flip is always Players[0]'s offline.</summary>
+	/// <summary>Only once colours are known, so that the first flip is always Players[0]'s offline; online only on my turn.</summary>
 	public void BtnPassClicked() {
-		if (IsPlaying && hasChosenColor) {
+		if (IsPlaying && hasChosenColor && (!gameUtil.isOnline || CurrentPlayerIndex == gameUtil.MyIndex())) {
 			messageBoard.ShowMessage(BoardMessageType.Pass);
 		}
 	}

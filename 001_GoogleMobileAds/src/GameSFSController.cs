@@ -24,6 +24,12 @@ public class GameSFSController : MonoBehaviour
 	public DialogWrongMessage dialogWrongMessage;
 	public AnimSending animSending;
 	public UISprite btnChatSprite;
+	public DialogBetRatio dialogBetRatio;
+	public UILabel lblBetRatio;
+	public EffectChessSameType effectChessSameType;
+	public DialogNetworkDelay dialogNetworkDelay;
+	public AudioSource asCountDown;
+	public UILabel lblTurnTime;
 
 	public bool HasChatOn { get; set; }
 
@@ -33,6 +39,14 @@ public class GameSFSController : MonoBehaviour
 	private const int OPPONENT_NAME_LIST_MAX = 10;
 	private const int REPORT_WINDOW_DAYS = 7;
 	private const int REPORT_COUNT_PER_WINDOW = 10;
+	/// <summary>Seconds the player to move has for a turn online.</summary>
+	public const float TURN_SECONDS = 30f;
+	/// <summary>The last seconds of my turn, when the countdown sound plays.</summary>
+	public const float COUNTDOWN_SECONDS = 5f;
+	/// <summary>Turns passed by my clock running out after which the server is told I_HAVE_TIMESUP.</summary>
+	public const int AUTO_PASS_LIMIT = 3;
+	/// <summary>Seconds an action I sent may wait for the server's answer before DialogNetworkDelay opens.</summary>
+	public const float NETWORK_DELAY_SECONDS = 10f;
 
 	private GameUtil gameUtil;
 	private SmartFox smartFox;
@@ -46,6 +60,9 @@ public class GameSFSController : MonoBehaviour
 	private bool hasShownEndDialog = false;
 	private int endWinnerIndex = -1;
 	private EndGameType endType;
+	private ChessType[] firstChessTypes = new ChessType[2];
+	private float turnTimeLeft = 0;
+	private int autoPassCount = 0;
 
 	void Awake()
 	{
@@ -71,6 +88,10 @@ public class GameSFSController : MonoBehaviour
 		if (smartFox != null && hasListeners)
 		{
 			smartFox.ProcessEvents();
+		}
+		if (hasGameStarted && gameController.IsPlaying && turnTimeLeft > 0)
+		{
+			UpdateTurnClock();
 		}
 	}
 
@@ -142,9 +163,10 @@ public class GameSFSController : MonoBehaviour
 				PlayerInfo().RefreshPlayerIndicator(true, false, gameController.CurrentPlayerIndex);
 				gameController.imgActFirst.Display();
 				AudioUtil.GetInstance().PlayGameBGMusic(gameController.bgAudio);
+				ResetTurnClock();
 				break;
 			case ServerConstants.FLIP_CHESS:
-				AfterActionApplied(gameController.ApplyFlip(data.GetInt("x"), data.GetInt("y")), "f" + data.GetInt("x") + data.GetInt("y"));
+				AfterActionApplied(Flip(data.GetInt("x"), data.GetInt("y"), false), "f" + data.GetInt("x") + data.GetInt("y"));
 				break;
 			case ServerConstants.MOVE_CHESS:
 			case ServerConstants.EAT_CHESS:
@@ -178,6 +200,9 @@ public class GameSFSController : MonoBehaviour
 				break;
 			case ServerConstants.PLAYER_EXIT:
 				gameController.EndGame(OtherIndex(senderIndex), EndGameType.PlayerExit);
+				break;
+			case ServerConstants.I_HAVE_TIMESUP:
+				gameController.EndGame(OtherIndex(senderIndex), EndGameType.TimesUp);
 				break;
 			case ServerConstants.SEND_EMOTION:
 				if (!isFromMe && HasChatOn)
@@ -325,6 +350,12 @@ public class GameSFSController : MonoBehaviour
 		actionCount = 0;
 		if (isRejoin)
 		{
+			if (gameUtil.currentRoomGroup == null)
+			{
+				// After an app restart the lobby has not set it.
+				gameUtil.SetCurrentRoomGroupByID(RejoinDataUtil.GetString(RejoinDataUtil.LastGroupID));
+			}
+			autoPassCount = RejoinDataUtil.GetInt(RejoinDataUtil.AutoPassCountOnFewTime);
 			foreach (string action in actions)
 			{
 				ReplayAction(new MyAction(action, 0));
@@ -333,6 +364,7 @@ public class GameSFSController : MonoBehaviour
 			PlayerInfo().SetPlayersColoursForRejoin(players);
 			hasGameStarted = true;
 			gameUtil.isRejoin = false;
+			ResetTurnClock();
 		}
 		else
 		{
@@ -367,7 +399,7 @@ public class GameSFSController : MonoBehaviour
 		switch (action.GetCommand())
 		{
 			case "f":
-				gameController.ApplyFlip(s[1] - '0', s[2] - '0');
+				Flip(s[1] - '0', s[2] - '0', true);
 				break;
 			case "m":
 				gameController.ApplyMove(s[1] - '0', s[2] - '0', s[3] - '0', s[4] - '0');
@@ -395,6 +427,41 @@ public class GameSFSController : MonoBehaviour
 		RejoinDataUtil.SaveValue(RejoinDataUtil.MyKingSurroundBy2Soldiers, false);
 		RejoinDataUtil.SaveValue(RejoinDataUtil.MyKingKilledAfterFlipOrNeverFlip, false);
 		RejoinDataUtil.SaveValue(RejoinDataUtil.HasReported, false);
+		RejoinDataUtil.SaveValue(RejoinDataUtil.AutoPassCountOnFewTime, 0);
+	}
+
+	/// <summary>
+	/// ApplyFlip, noting the type of each player's first flip. In a ratio room the two types fix the
+	/// bet ratio (GameUtil.GetBetRatio), shown and sent as SET_BET_RATIO "br"; a flip replayed on a
+	/// rejoin sets it again without showing or sending it.
+	/// </summary>
+	private bool Flip(int x, int y, bool isReplayed)
+	{
+		int flipper = gameController.CurrentPlayerIndex;
+		Chess chess = gameController.GetGrid(x, y).chess;
+		if (!gameController.ApplyFlip(x, y))
+		{
+			return false;
+		}
+		if (firstChessTypes[flipper] == 0)
+		{
+			firstChessTypes[flipper] = chess.Type;
+			if (firstChessTypes[OtherIndex(flipper)] != 0 && gameUtil.currentRoomGroup != null && gameUtil.currentRoomGroup.IsRatioRoom())
+			{
+				gameUtil.betRatio = gameUtil.GetBetRatio(firstChessTypes[0], firstChessTypes[1]);
+				RejoinDataUtil.SaveValue(RejoinDataUtil.BetRatio2, (int)gameUtil.betRatio, true);
+				lblBetRatio.text = gameUtil.GetBetRatioText();
+				if (!isReplayed)
+				{
+					dialogBetRatio.ShowDialog();
+					effectChessSameType.gameObject.SetActive(firstChessTypes[0] == firstChessTypes[1]);
+					ISFSObject obj = new SFSObject();
+					obj.PutInt("br", (int)gameUtil.betRatio);
+					SendToServer(ServerConstants.SET_BET_RATIO, obj);
+				}
+			}
+		}
+		return true;
 	}
 
 	/// <summary>
@@ -434,6 +501,7 @@ public class GameSFSController : MonoBehaviour
 
 	private void AfterActionApplied(bool applied, string actionLog)
 	{
+		CancelInvoke("ShowNetworkDelay");
 		if (animSending.gameObject.activeSelf)
 		{
 			animSending.gameObject.SetActive(false);
@@ -444,6 +512,7 @@ public class GameSFSController : MonoBehaviour
 		}
 		if (applied)
 		{
+			ResetTurnClock();
 			actionCount++;
 			ReportUtil.GetInstance().AddAction(actionLog);
 			SaveActionData();
@@ -490,6 +559,19 @@ public class GameSFSController : MonoBehaviour
 		SendToServer(code, obj);
 		animSending.gameObject.SetActive(true);
 		RejoinDataUtil.SaveValue(RejoinDataUtil.LastActionTime, DateTime.Now.ToString("MM/dd/yyyy H:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
+		CancelInvoke("ShowNetworkDelay");
+		Invoke("ShowNetworkDelay", NETWORK_DELAY_SECONDS);
+	}
+
+	/// <summary>
+	/// The action sent NETWORK_DELAY_SECONDS ago has no answer: DialogNetworkDelay rejoins by itself.
+	/// </summary>
+	private void ShowNetworkDelay()
+	{
+		if (gameController.IsPlaying)
+		{
+			dialogNetworkDelay.ShowDialog();
+		}
 	}
 	#endregion
 
@@ -602,6 +684,43 @@ public class GameSFSController : MonoBehaviour
 	{
 		return (index + 1) % 2;
 	}
+
+	private void ResetTurnClock()
+	{
+		turnTimeLeft = TURN_SECONDS;
+		AudioUtil.GetInstance().StopCountDownSound(asCountDown);
+	}
+
+	/// <summary>
+	/// The clock of the player to move, shown in lblTurnTime; the countdown sound plays in my last
+	/// COUNTDOWN_SECONDS. When my time runs out the pass prompt closes and the turn passes by itself;
+	/// after AUTO_PASS_LIMIT such passes the server is told I_HAVE_TIMESUP, and its "ht" ends the game.
+	/// </summary>
+	private void UpdateTurnClock()
+	{
+		turnTimeLeft -= Time.deltaTime;
+		lblTurnTime.text = Mathf.CeilToInt(turnTimeLeft).ToString();
+		if (gameController.CurrentPlayerIndex != gameUtil.MyIndex())
+		{
+			return;
+		}
+		if (turnTimeLeft <= COUNTDOWN_SECONDS && !asCountDown.isPlaying)
+		{
+			AudioUtil.GetInstance().PlayCountDownSound(asCountDown);
+		}
+		if (turnTimeLeft <= 0)
+		{
+			AudioUtil.GetInstance().StopCountDownSound(asCountDown);
+			gameController.messageBoard.AutoHidePassDialog();
+			TellServerToPass(true, false);
+			autoPassCount++;
+			RejoinDataUtil.SaveValue(RejoinDataUtil.AutoPassCountOnFewTime, autoPassCount);
+			if (autoPassCount >= AUTO_PASS_LIMIT)
+			{
+				SendToServer(ServerConstants.I_HAVE_TIMESUP, new SFSObject());
+			}
+		}
+	}
 	#endregion
 
 	#region End of an online game
@@ -612,6 +731,7 @@ public class GameSFSController : MonoBehaviour
 	{
 		endWinnerIndex = winnerIndex;
 		this.endType = endType;
+		AudioUtil.GetInstance().StopCountDownSound(asCountDown);
 		// An ended game is not rejoined; the other rejoin keys stay for the game report.
 		RejoinDataUtil.SaveValue(RejoinDataUtil.LastRoomID, -1);
 
