@@ -240,6 +240,6 @@ public class GameSFSControllerTests
 
 		TestHost.Click("GameSFSController", "ResignNow");
 		Assert.False(gc.IsPlaying);
-		Assert.Empty(TestHost.Sent.OfType<ExtensionRequest>().Where(r => r.Command.StartsWith("ga.")));
+		Assert.DoesNotContain(TestHost.Sent.OfType<ExtensionRequest>(), r => r.Command.StartsWith("ga."));
 	}
 }

@@ -4,7 +4,6 @@ using Sfs2X.Entities.Invitation;
 using Sfs2X.Requests;
 using Sfs2X.Requests.Game;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
@@ -28,16 +27,6 @@ public class LobbyTests
 	{
 		TestHost.Reply("rs", "{\"pi\": 1}");
 		TestHost.Wait(1);
-	}
-
-	/// <summary>The app closed and opened again on the same data folder: MainMenu up, its login sent.</summary>
-	static void Restart()
-	{
-		string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-		TestHost.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
-		SceneManager.LoadScene(GameUtil.SCENE_MAIN_MENU);
-		Engine.RunFor(1f);
 	}
 
 	static bool Shown(string name)
@@ -206,7 +195,7 @@ public class LobbyTests
 		TestHost.StartOnlineGame();
 		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 1, \"y\": 0}");
 
-		Restart();
+		TestHost.Restart();
 		TestHost.Event("LOGIN", TestHost.LoginJson);
 		FindRoomsRequest find = TestHost.Sent.OfType<FindRoomsRequest>().Single();
 		Assert.Equal("(${name} == 'NR1_ab')", find.Expression.ToString());
