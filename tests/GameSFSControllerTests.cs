@@ -21,19 +21,7 @@ public class GameSFSControllerTests
 	/// <summary>As TestHost.StartOnlineGame, in the ratio room SR1 (base 10); cells (0,0) and (2,7) hold a Horse of each side.</summary>
 	static void StartRatioGame()
 	{
-		TestHost.Start();
-		TestHost.Event("LOGIN", TestHost.LoginJson.Replace("\"con\": 5000", RatioLogin));
-		TestHost.Click("GUIMainMenu", "BtnRatioRoom1Clicked");
-		TestHost.Reply("gr", "{\"con\": 5000}");
-		TestHost.Event("ROOM_JOIN", "{\"room\": {\"id\": 12, \"name\": \"SR1_ab\"}}");
-		TestHost.Reply("ig", "{" + TestHost.Players + "}");
-		TestHost.Reply("sg", "{}");
-	}
-
-	static void OpponentResigns()
-	{
-		TestHost.Reply("rs", "{\"pi\": 1}");
-		TestHost.Wait(1);
+		TestHost.StartOnlineGame(TestHost.LoginJson.Replace("\"con\": 5000", RatioLogin), "BtnRatioRoom1Clicked", "SR1");
 	}
 
 	[Fact]
@@ -47,7 +35,7 @@ public class GameSFSControllerTests
 		Assert.True(TestHost.Find("EffectChessSameType").activeInHierarchy);
 		Assert.Equal(9, TestHost.LastSent("ga.sb").Params.GetInt("br"));
 
-		OpponentResigns();
+		TestHost.OpponentResigns();
 		Assert.Equal("+81", TestHost.Label("DialogEndedOnline/lblP1Result"));
 		Assert.Equal("-90", TestHost.Label("DialogEndedOnline/lblP2Result"));
 	}
@@ -94,7 +82,7 @@ public class GameSFSControllerTests
 		TestHost.Event("ROOM_JOIN", "{\"room\": {\"id\": 12, \"name\": \"SR1_ab\"}}");
 		TestHost.Reply("gd", "{" + TestHost.Players + ", \"acs\": [\"f00\", \"f27\"]}");
 
-		OpponentResigns();
+		TestHost.OpponentResigns();
 		Assert.Equal("+81", TestHost.Label("DialogEndedOnline/lblP1Result"));
 		Assert.Equal("-90", TestHost.Label("DialogEndedOnline/lblP2Result"));
 	}

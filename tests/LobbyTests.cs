@@ -22,13 +22,6 @@ public class LobbyTests
 			.Replace("#S#T\"]", "#S#T\", \"3#SR2#Ratio 500#Ratio 500#500#50#S#T\", \"4#CR1#Cannon#Cannon#100#10#C#T\"]"));
 	}
 
-	/// <summary>The opponent resigns: the end dialog shows.</summary>
-	static void OpponentResigns()
-	{
-		TestHost.Reply("rs", "{\"pi\": 1}");
-		TestHost.Wait(1);
-	}
-
 	static bool Shown(string name)
 	{
 		return TestHost.Find(name).activeInHierarchy;
@@ -269,7 +262,7 @@ public class LobbyTests
 	public void ARematchIAskFirstOpensANewRoomAndSendsItToTheOpponent()
 	{
 		TestHost.StartOnlineGame();
-		OpponentResigns();
+		TestHost.OpponentResigns();
 		TestHost.Click("DialogEndedOnline", "BtnPlayAgainClicked");
 		Assert.Equal(1, TestHost.LastSent("ga.pgw").Params.GetInt("ui"));
 
@@ -297,7 +290,7 @@ public class LobbyTests
 	public void ARematchTheOpponentAsksFirstJoinsTheRoomTheySend()
 	{
 		TestHost.StartOnlineGame();
-		OpponentResigns();
+		TestHost.OpponentResigns();
 		TestHost.Reply("pgw", "{\"pi\": 1, \"ui\": 7}");
 		Assert.True(Shown("DialogEndedOnline/imgPlayAgain"));
 		TestHost.Click("DialogEndedOnline", "BtnPlayAgainClicked");
@@ -318,7 +311,7 @@ public class LobbyTests
 	public void PlayAgainIsClosedWhenTheOpponentLeavesAndAfterThreeGamesInARow()
 	{
 		TestHost.StartOnlineGame();
-		OpponentResigns();
+		TestHost.OpponentResigns();
 		TestHost.Reply("pgx", "{\"pi\": 1}");
 		Assert.Equal(0.5f, TestHost.Find("DialogEndedOnline/btnImgPlayAgain").GetComponent<UISprite>().alpha);
 		TestHost.Click("DialogEndedOnline", "BtnPlayAgainClicked");
@@ -328,7 +321,7 @@ public class LobbyTests
 		TestHost.StartOnlineGame();
 		for (int game = 1; game <= 3; game++)
 		{
-			OpponentResigns();
+			TestHost.OpponentResigns();
 			if (game < 3)
 			{
 				TestHost.Click("DialogEndedOnline", "BtnPlayAgainClicked");

@@ -47,16 +47,27 @@ public static class TestHost
         Event("LOGIN", LoginJson);
     }
 
-    /// <summary>Logged in, then a quick match in the leisure room up to the first turn, in room 12 "NR1_ab".</summary>
-    public static GameController StartOnlineGame()
+    /// <summary>
+    /// Logged in (with <paramref name="login"/>, else <see cref="LoginJson"/>), then a quick match from the
+    /// main menu's <paramref name="roomButton"/> up to the first turn, in room 12 "<paramref name="zone"/>_ab".
+    /// </summary>
+    public static GameController StartOnlineGame(string login = LoginJson, string roomButton = "BtnLeisureRoom1Clicked", string zone = "NR1")
     {
-        StartLoggedIn();
-        Click("GUIMainMenu", "BtnLeisureRoom1Clicked");
+        Start();
+        Event("LOGIN", login);
+        Click("GUIMainMenu", roomButton);
         Reply("gr", "{\"con\": 5000}");
-        Event("ROOM_JOIN", "{\"room\": {\"id\": 12, \"name\": \"NR1_ab\"}}");
+        Event("ROOM_JOIN", "{\"room\": {\"id\": 12, \"name\": \"" + zone + "_ab\"}}");
         Reply("ig", "{" + Players + "}");
         Reply("sg", "{}");
         return Find("Game").GetComponent<GameController>();
+    }
+
+    /// <summary>The opponent resigns: the end dialog shows.</summary>
+    public static void OpponentResigns()
+    {
+        Reply("rs", "{\"pi\": 1}");
+        Wait(1);
     }
 
     /// <summary>The app closed and opened again on the same data folder: MainMenu up, its login sent.</summary>
