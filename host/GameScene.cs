@@ -23,6 +23,7 @@ public static class GameScene
         GameObject camera = Scenes.Root("Camera", typeof(Camera));
         GameObject history = Scenes.Root("HistoryController", typeof(HistoryController));
         GameObject playerInfo = Scenes.Root("PlayerInfoController", typeof(PlayerInfoController));
+        GameObject rps = Scenes.Root("RPSController", typeof(RPSController));
         GameObject prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
         FillBoard(game.GetComponent<GameController>(), prefabs);
@@ -42,7 +43,7 @@ public static class GameScene
         }
         DialogBankruptPackPromotion packs = sfs.GetComponent<GameSFSController>().dialogEndedOnline.dialogBankrupPackPromotion;
         packs.shopItemControllers = Scenes.Children<ShopItemController>(packs.transform, "pack0", "pack1");
-        Scenes.Activate(camera, game, sfs, history, playerInfo);
+        Scenes.Activate(camera, game, sfs, history, playerInfo, rps);
     }
 
     /// <summary>The prefabs (kept under an inactive root, as assets), the rows and the hidden panels.</summary>

@@ -191,4 +191,49 @@ public class GameControllerTests
 		Assert.False(hidden.IsFlipped);
 		Assert.Empty(Engine.Errors);
 	}
+
+	/// <summary>
+	/// The rock-paper-scissors round of the Game scene: rock against player 2's random pick until a
+	/// draw no longer replays it; in a new round no choice for 10 s disconnects and a later tap is ignored.
+	/// </summary>
+	[Fact]
+	public void RockPaperScissorsJudgesPlayer2sPickAndTimesOut()
+	{
+		string[] results = { "Rock-Paper-Scissors_Win", "Rock-Paper-Scissors_Lose", "Rock-Paper-Scissors_Draw" };
+		StartLocalGame("BtnVSPlayerClicked");
+		Assert.Equal("Rock-Paper-Scissors_Choose", TestHost.Label("RPSController/lblMessage"));
+		string message = results[2];
+		for (int round = 0; round < 20 && message == results[2]; round++)
+		{
+			// Player 2's hands wait below, where a draw puts them back; the pick moves to the middle.
+			Transform[] p2 = { TestHost.Find("RPSController/ImgP2Rock").transform, TestHost.Find("RPSController/ImgP2Paper").transform, TestHost.Find("RPSController/ImgP2Scissors").transform };
+			foreach (Transform hand in p2)
+			{
+				hand.localPosition = new Vector3(0, -300, 0);
+			}
+			TestHost.Click("RPSController", "OnP1RockClicked");
+			for (int i = 0; i < 40 && !results.Contains(message = TestHost.Label("RPSController/lblMessage")); i++)
+			{
+				TestHost.Wait(0.1f);
+			}
+			int pick = System.Array.FindIndex(p2, hand => hand.localPosition.y == 0);
+			Assert.Equal(new[] { results[2], results[1], results[0] }[pick], message);
+			if (message == results[2])
+			{
+				TestHost.Wait(1.5f);
+				Assert.Equal("Rock-Paper-Scissors_Choose", TestHost.Label("RPSController/lblMessage"));
+			}
+		}
+		Assert.NotEqual(results[2], message);
+
+		StartLocalGame("BtnVSPlayerClicked");
+		TestHost.Wait(10);
+		Assert.Equal("Rock-Paper-Scissors_Disconnect", TestHost.Label("RPSController/lblMessage"));
+		Assert.Equal("0", TestHost.Label("RPSController/lblTimer"));
+		TestHost.Click("RPSController", "OnP1RockClicked");
+		TestHost.Wait(2);
+		Assert.Equal("Rock-Paper-Scissors_Disconnect", TestHost.Label("RPSController/lblMessage"));
+		Assert.Equal(Vector3.zero, TestHost.Find("RPSController/ImgP1Rock").transform.localPosition);
+		Assert.Empty(Engine.Errors);
+	}
 }
