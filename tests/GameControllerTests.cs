@@ -9,15 +9,6 @@ using Xunit;
 /// </summary>
 public class GameControllerTests
 {
-	static GameController StartLocalGame(string mode)
-	{
-		TestHost.Start();
-		TestHost.Click("DialogSinglePlayer", "ShowDialog");
-		TestHost.Click("DialogSinglePlayer", mode);
-		TestHost.Click("GUIMainMenu", "BtnPlayLocallyClicked");
-		return TestHost.Find("Game").GetComponent<GameController>();
-	}
-
 	static void Tap(int x, int y)
 	{
 		TestHost.Click("Game", "OnCellClicked", x.ToString(), y.ToString());
@@ -66,7 +57,7 @@ public class GameControllerTests
 	[Fact]
 	public void AGameAgainstTheAIEndsSavesItsHistoryAndReplays()
 	{
-		GameController gc = StartLocalGame("BtnVSCompClicked");
+		GameController gc = TestHost.StartLocalGame("BtnVSCompClicked");
 		Assert.Equal(32, Cells(gc).Count(g => g.chess != null && !g.chess.IsFlipped));
 		Assert.True(gc.Players[1].isAI);
 
@@ -132,7 +123,7 @@ public class GameControllerTests
 	[Fact]
 	public void TheFirstFlipGivesTheFlipperThatPiecesColour()
 	{
-		GameController gc = StartLocalGame("BtnVSPlayerClicked");
+		GameController gc = TestHost.StartLocalGame("BtnVSPlayerClicked");
 		Chess theirs = Arrange(gc, (16, 0, 0), (0, 0, 1))[0];
 		Player first = gc.Players[0];
 
@@ -150,7 +141,7 @@ public class GameControllerTests
 	[Fact]
 	public void RefusedTapsChangeNothingAndCapturesFollowTheRules()
 	{
-		GameController gc = StartLocalGame("BtnVSPlayerClicked");
+		GameController gc = TestHost.StartLocalGame("BtnVSPlayerClicked");
 		// Players[0]: soldier, general, horse, elephant, a face-down soldier; Players[1]: soldier, cannon.
 		Chess[] p = Arrange(gc, (0, 0, 0), (13, 1, 2), (7, 3, 2), (11, 3, 5), (1, 2, 7), (16, 1, 1), (21, 3, 0));
 		Chess general = p[1], elephant = p[3], hidden = p[4], soldier = p[5], cannon = p[6];
@@ -199,11 +190,12 @@ public class GameControllerTests
 	[Fact]
 	public void RockPaperScissorsJudgesPlayer2sPickAndTimesOut()
 	{
-		string[] results = { "Rock-Paper-Scissors_Win", "Rock-Paper-Scissors_Lose", "Rock-Paper-Scissors_Draw" };
-		StartLocalGame("BtnVSPlayerClicked");
+		// Rock against player 2's rock, paper and scissors.
+		string[] results = { "Rock-Paper-Scissors_Draw", "Rock-Paper-Scissors_Lose", "Rock-Paper-Scissors_Win" };
+		TestHost.StartLocalGame("BtnVSPlayerClicked");
 		Assert.Equal("Rock-Paper-Scissors_Choose", TestHost.Label("RPSController/lblMessage"));
-		string message = results[2];
-		for (int round = 0; round < 20 && message == results[2]; round++)
+		string message = results[0];
+		for (int round = 0; round < 20 && message == results[0]; round++)
 		{
 			// Player 2's hands wait below, where a draw puts them back; the pick moves to the middle.
 			Transform[] p2 = { TestHost.Find("RPSController/ImgP2Rock").transform, TestHost.Find("RPSController/ImgP2Paper").transform, TestHost.Find("RPSController/ImgP2Scissors").transform };
@@ -217,16 +209,16 @@ public class GameControllerTests
 				TestHost.Wait(0.1f);
 			}
 			int pick = System.Array.FindIndex(p2, hand => hand.localPosition.y == 0);
-			Assert.Equal(new[] { results[2], results[1], results[0] }[pick], message);
-			if (message == results[2])
+			Assert.Equal(results[pick], message);
+			if (message == results[0])
 			{
 				TestHost.Wait(1.5f);
 				Assert.Equal("Rock-Paper-Scissors_Choose", TestHost.Label("RPSController/lblMessage"));
 			}
 		}
-		Assert.NotEqual(results[2], message);
+		Assert.NotEqual(results[0], message);
 
-		StartLocalGame("BtnVSPlayerClicked");
+		TestHost.StartLocalGame("BtnVSPlayerClicked");
 		TestHost.Wait(10);
 		Assert.Equal("Rock-Paper-Scissors_Disconnect", TestHost.Label("RPSController/lblMessage"));
 		Assert.Equal("0", TestHost.Label("RPSController/lblTimer"));

@@ -213,11 +213,7 @@ public class GameSFSControllerTests
 	[Fact]
 	public void OfflineTheDialogsActThroughGameController()
 	{
-		TestHost.Start();
-		TestHost.Click("DialogSinglePlayer", "ShowDialog");
-		TestHost.Click("DialogSinglePlayer", "BtnVSPlayerClicked");
-		TestHost.Click("GUIMainMenu", "BtnPlayLocallyClicked");
-		GameController gc = TestHost.Find("Game").GetComponent<GameController>();
+		GameController gc = TestHost.StartLocalGame();
 
 		TestHost.Click("GameSFSController", "TellServerToPass", "false", "true");
 		Assert.Equal(1, gc.CurrentPlayerIndex);

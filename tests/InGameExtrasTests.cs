@@ -35,14 +35,6 @@ public class InGameExtrasTests
 		TestHost.Reply("sg", "{}");
 	}
 
-	static void StartLocalGame()
-	{
-		TestHost.Start();
-		TestHost.Click("DialogSinglePlayer", "ShowDialog");
-		TestHost.Click("DialogSinglePlayer", "BtnVSPlayerClicked");
-		TestHost.Click("GUIMainMenu", "BtnPlayLocallyClicked");
-	}
-
 	static bool Shown(string name)
 	{
 		return TestHost.Find(name).activeInHierarchy;
@@ -86,7 +78,7 @@ public class InGameExtrasTests
 	[Fact]
 	public void ChatOfflineStaysOnTheDeviceAndDropsEmptyText()
 	{
-		StartLocalGame();
+		TestHost.StartLocalGame();
 		TestHost.Click("GameSFSController", "BtnChatClicked");
 		TestHost.Click("DialogChat", "EmotionClicked", "0");
 		Assert.Equal("e415", TestHost.Find("PlayerInfoController/emoPlayer1").GetComponent<UISprite>().spriteName);

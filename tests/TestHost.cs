@@ -63,6 +63,17 @@ public static class TestHost
         return Find("Game").GetComponent<GameController>();
     }
 
+    /// <summary>A fresh launch, then single play from the main menu in <paramref name="mode"/>, the
+    /// single-play dialog's button: two players on one device, or against the AI.</summary>
+    public static GameController StartLocalGame(string mode = "BtnVSPlayerClicked")
+    {
+        Start();
+        Click("DialogSinglePlayer", "ShowDialog");
+        Click("DialogSinglePlayer", mode);
+        Click("GUIMainMenu", "BtnPlayLocallyClicked");
+        return Find("Game").GetComponent<GameController>();
+    }
+
     /// <summary>The opponent resigns: the end dialog shows.</summary>
     public static void OpponentResigns()
     {
