@@ -152,6 +152,11 @@ namespace GoogleMobileAds.Api
                 OnAdClosed(this, EventArgs.Empty);
             }
         }
+
+        public void Destroy()
+        {
+            loaded = false;
+        }
     }
 
     public class RewardBasedVideoAd

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -180,6 +181,45 @@ public class GameControllerTests
 		Assert.Same(general, gc.Grids[2, 2].chess);
 		Assert.Equal(1, gc.CurrentPlayerIndex);
 		Assert.False(hidden.IsFlipped);
+		Assert.Empty(Engine.Errors);
+	}
+
+	/// <summary>
+	/// The AI's scoring: a revealed piece is never picked to flip, a capturer on the board's edge
+	/// threatens, and captured pieces no longer count as hidden.
+	/// </summary>
+	[Fact]
+	public void TheAIFlipsOnlyHiddenPiecesAndCountsEdgesAndCaptures()
+	{
+		GameController gc = TestHost.StartLocalGame("BtnVSCompClicked");
+		AIController ai = gc.aiController;
+		// The AI's (black) revealed soldier beside a revealed red horse; a hidden piece in a corner.
+		Chess[] p = Arrange(gc, (16, 1, 1), (7, 1, 2), (17, 0, 0));
+		p[0].Flip();
+		p[1].Flip();
+		ai.updateAIAction(false);
+		Assert.Same(p[2], ai.getFlipChess(false));
+
+		// A red car in column 0 threatens the black soldier beside it.
+		p = Arrange(gc, (16, 1, 1), (9, 0, 1));
+		p[0].Flip();
+		p[1].Flip();
+		Assert.True(ai.getThreatScore(p[0], 1, 1, gc.Grids, false) < 0);
+
+		// Two players: red soldier and general, black soldiers; the general takes one of them.
+		gc = TestHost.StartLocalGame("BtnVSPlayerClicked");
+		p = Arrange(gc, (0, 0, 0), (13, 1, 2), (16, 1, 1), (17, 3, 7));
+		Tap(0, 0);
+		p[1].Flip();
+		p[2].Flip();
+		Tap(3, 7);
+		Tap(1, 2);
+		Tap(1, 1);
+		Assert.Single(gc.chessEatenList1.Concat(gc.chessEatenList2));
+		gc.aiController.updateFlipProbability();
+		float[] black = (float[])typeof(AIController).GetField("blackChessFlipProbability", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gc.aiController);
+		// 3 revealed and 1 captured of 32 leave 28 hidden, 3 of them black soldiers.
+		Assert.Equal(3f / 28, black[(int)ChessType.Soldier], 5);
 		Assert.Empty(Engine.Errors);
 	}
 

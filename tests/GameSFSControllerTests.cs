@@ -122,6 +122,8 @@ public class GameSFSControllerTests
 		Assert.Equal(new[] { "NR1" }, RejoinDataUtil.GetStringArray("rpl"));
 		Assert.Equal(new[] { "18000777_Ann" }, RejoinDataUtil.GetStringArray("onl"));
 		Assert.Equal(-1, RejoinDataUtil.GetInt("lri", -1));
+		// No interstitial after the first online game: the frequency not set remotely is every second one.
+		Assert.False(GameUtil.GetInstance().NeedDisplayInterstitial());
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -176,6 +178,29 @@ public class GameSFSControllerTests
 		TestHost.Wait(1);
 		Assert.False(gc.IsPlaying);
 		Assert.Equal("you_draw", TestHost.Label("DialogEndedOnline/lblMessage"));
+	}
+
+	/// <summary>My pass prompt declines a draw request shown before it or arriving while it is open, and
+	/// stays until I answer it.</summary>
+	[Fact]
+	public void ThePassPromptDeclinesDrawRequestsAndWaitsForMyAnswer()
+	{
+		GameController gc = TestHost.StartOnlineGame();
+		TestHost.Reply("fc", "{\"pi\": 0, \"x\": 1, \"y\": 0}");
+		TestHost.Reply("fc", "{\"pi\": 1, \"x\": 2, \"y\": 0}");
+		TestHost.Reply("dr", "{\"pi\": 1}");
+		TestHost.Click("Game", "BtnPassClicked");
+		Assert.Equal(1, TestHost.SentCount("ga.dy"));
+		TestHost.Wait(11);
+		Assert.True(TestHost.Find("MessageBoard").activeInHierarchy);
+		Assert.Equal("ask_jump", TestHost.Label("MessageBoard/lblMessage"));
+
+		TestHost.Reply("dr", "{\"pi\": 1}");
+		Assert.Equal(2, TestHost.SentCount("ga.dy"));
+		Assert.False(TestHost.LastSent("ga.dy").Params.GetBool("ac"));
+		TestHost.Click("MessageBoard", "BtnYesClicked");
+		Assert.NotNull(TestHost.LastSent("ga.pa"));
+		Assert.False(gc.messageBoard.IsShowingPassDialog);
 	}
 
 	[Fact]

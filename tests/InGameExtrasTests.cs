@@ -270,10 +270,19 @@ public class InGameExtrasTests
 		TestHost.Wait(0.5f);
 		Assert.Equal(-20f, TestHost.Find("HistoryController/replayBoard").transform.localPosition.x);
 		Assert.Equal("Best game", TestHost.Label("HistoryController/lblRecord2"));
+		// The move arrow alternates between the sides from mine, as I was red (the record's flag).
+		Vector3 mySide = new Vector3(-1, 0, 0), otherSide = new Vector3(1, 0, 0);
+		TestHost.Find("PlayerInfoController/imgActionPosPlayer1").transform.position = mySide;
+		TestHost.Find("PlayerInfoController/imgActionPosPlayer2").transform.position = otherSide;
+		Transform arrow = TestHost.Find("PlayerInfoController/imgAction").transform;
 		TestHost.Click("HistoryController", "OnLoadRecord2Clicked");
 		Assert.Equal("3", TestHost.Label("HistoryController/lblStepTotal"));
+		Assert.Equal(mySide, arrow.position);
 		TestHost.Click("HistoryController", "OnReplayNextClicked");
 		Assert.True(TestHost.Find("Game").GetComponent<GameController>().GetGrid(1, 0).chess.IsFlipped);
+		Assert.Equal(otherSide, arrow.position);
+		// An empty slot leaves the replay on the board to go on with.
+		TestHost.Click("HistoryController", "OnLoadRecord3Clicked");
 		TestHost.Click("HistoryController", "OnReplayLastClicked");
 		Assert.Equal("replay_end_black_resign", TestHost.Label("HistoryController/lblEnd"));
 		Assert.Empty(Engine.Errors);

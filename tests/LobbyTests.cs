@@ -303,6 +303,10 @@ public class LobbyTests
 		JoinRoomRequest join = TestHost.Sent.OfType<JoinRoomRequest>().Single();
 		Assert.Equal(30, join.Id);
 		Assert.Equal("rp1234", join.Password);
+		// The inviter sends the room info again 3 s later: the room already joined is not asked again.
+		TestHost.Event("PRIVATE_MESSAGE", "{\"message\": \"/pg_rm\", \"sender\": " + Ann + ", \"data\": {\"ri\": 30, \"pw\": \"rp1234\", \"pnn\": \"Ann\"}}");
+		Assert.Single(TestHost.Sent.Skip(requests).OfType<ExtensionRequest>().Where(r => r.Command == "gr"));
+		Assert.Single(TestHost.Sent.OfType<JoinRoomRequest>());
 		TestHost.Event("ROOM_JOIN", "{\"room\": {\"id\": 30, \"name\": \"RNR1_1\"}}");
 		Assert.Equal((int)GameType.PlayAgainInvitee, TestHost.LastSent("in.i").Params.GetInt("gt"));
 	}

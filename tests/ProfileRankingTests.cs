@@ -12,8 +12,9 @@ using Xunit;
 public class ProfileRankingTests
 {
 	const string Records = "{\"records\":["
-		+ "{\"room\":\"r1\",\"pid1\":18000123,\"pid2\":2002,\"p1_result\":\"W\",\"p1_coin_change\":900,\"p1_coins\":10900,\"p2_coin_change\":-1000,\"p2_coins\":4000,\"reason\":\"nor_end\",\"zone\":\"NR1\",\"ratio\":1,\"created\":\"2024-05-02 21:10\",\"duration\":125,\"p1_rank_point\":1512,\"p1_rank_change\":12,\"p2_rank_point\":1388,\"p2_rank_change\":-12},"
-		+ "{\"room\":\"r2\",\"pid1\":3003,\"pid2\":18000123,\"p1_result\":\"W\",\"p1_coin_change\":1800,\"p1_coins\":22800,\"p2_coin_change\":-2000,\"p2_coins\":10000,\"reason\":\"resign\",\"zone\":\"NR1\",\"ratio\":2,\"created\":\"2024-05-02 20:41\",\"duration\":48,\"p1_rank_point\":1720,\"p1_rank_change\":10,\"p2_rank_point\":1500,\"p2_rank_change\":-10}]}";
+		+ "{\"room\":\"r1\",\"pid1\":18000123,\"pid2\":2002,\"p1_result\":\"W\",\"p1_coin_change\":900,\"p1_coins\":10900,\"p2_coin_change\":-1000,\"p2_coins\":4000,\"reason\":\"nor_end\",\"zone\":\"ER1\",\"ratio\":1,\"created\":\"2024-05-02 21:10\",\"duration\":125,\"p1_rank_point\":1512,\"p1_rank_change\":12,\"p2_rank_point\":1388,\"p2_rank_change\":-12},"
+		+ "{\"room\":\"r2\",\"pid1\":3003,\"pid2\":18000123,\"p1_result\":\"W\",\"p1_coin_change\":1800,\"p1_coins\":22800,\"p2_coin_change\":-2000,\"p2_coins\":10000,\"reason\":\"resign\",\"zone\":\"NR1\",\"ratio\":2,\"created\":\"2024-05-02 20:41\",\"duration\":48,\"p1_rank_point\":1720,\"p1_rank_change\":10,\"p2_rank_point\":1500,\"p2_rank_change\":-10},"
+		+ "{\"room\":\"r3\",\"pid1\":18000123,\"pid2\":2002,\"p1_result\":\"D\",\"p1_coin_change\":0,\"p1_coins\":10900,\"p2_coin_change\":0,\"p2_coins\":4000,\"reason\":\"nor_draw\",\"zone\":\"ER1\",\"ratio\":1,\"created\":\"2024-05-02 19:30\",\"duration\":300,\"p1_rank_point\":1500,\"p1_rank_change\":0,\"p2_rank_point\":1400,\"p2_rank_change\":0}]}";
 
 	const string Rankings = "{\"1\":[{\"rank\":1,\"nick\":\"Tiger\",\"v1\":1250000},{\"rank\":2,\"nick\":\"Horse\",\"v1\":980000}],"
 		+ "\"2\":[{\"rank\":1,\"nick\":\"General\",\"v1\":812,\"v2\":40,\"v3\":205}],"
@@ -33,10 +34,10 @@ public class ProfileRankingTests
 			TestHost.Click("GUIMainMenu", "BtnProfileClicked");
 
 			Assert.Contains("/dark_chess/get_records.php?i=18000123", api.Asked);
-			Assert.Equal(new[] { "2024-05-02 21:10", "2024-05-02 20:41" }, Rows("GUIProfile/gridGameRecords"));
+			Assert.Equal(new[] { "2024-05-02 21:10", "2024-05-02 20:41", "2024-05-02 19:30" }, Rows("GUIProfile/gridGameRecords"));
 			// The second game is read from my side as player 2: p1's win is my loss.
 			Assert.Equal("lose", TestHost.Label("GUIProfile/gridGameRecords/Record01/lblStatus"));
-			Assert.Equal("1win 1lose 0draw", TestHost.Label("GUIProfile/lblTotalRecords"));
+			Assert.Equal("1win 1lose 1draw", TestHost.Label("GUIProfile/lblTotalRecords"));
 			Assert.Equal("[FF0000]-1,100[-]", TestHost.Label("GUIProfile/lblTotalCoinChange"));
 			Assert.Equal("[0000FF]+2[-]", TestHost.Label("GUIProfile/lblTotalRankPointChange"));
 
@@ -44,13 +45,19 @@ public class ProfileRankingTests
 			Assert.True(TestHost.Find("DialogGameRecordDetail").activeInHierarchy);
 			Assert.Equal("2024-05-02 20:41", TestHost.Label("DialogGameRecordDetail/lblDate"));
 			Assert.Equal("3003", TestHost.Label("DialogGameRecordDetail/lblOpponentName"));
+			// The eat-ratio room's note is for a win there, not for the draw shown after it.
+			TestHost.Click("GUIProfile/gridGameRecords/Record00", "BtnInfoClicked");
+			Assert.True(TestHost.Find("DialogGameRecordDetail/goLblNoteEatAddRoom").activeSelf);
+			TestHost.Click("GUIProfile/gridGameRecords/Record02", "BtnInfoClicked");
+			Assert.Equal("draw", TestHost.Label("DialogGameRecordDetail/lblStatus"));
+			Assert.False(TestHost.Find("DialogGameRecordDetail/goLblNoteEatAddRoom").activeSelf);
 
 			// Back and in again: the rows and totals are rebuilt, not added to the old ones.
 			TestHost.Click("GUIProfile", "BtnBackClicked");
 			Assert.True(TestHost.Find("GUIMainMenu").activeInHierarchy);
 			TestHost.Click("GUIMainMenu", "BtnProfileClicked");
-			Assert.Equal(2, Rows("GUIProfile/gridGameRecords").Length);
-			Assert.Equal("1win 1lose 0draw", TestHost.Label("GUIProfile/lblTotalRecords"));
+			Assert.Equal(3, Rows("GUIProfile/gridGameRecords").Length);
+			Assert.Equal("1win 1lose 1draw", TestHost.Label("GUIProfile/lblTotalRecords"));
 			Assert.Empty(Engine.Errors);
 		}
 	}

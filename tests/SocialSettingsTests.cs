@@ -182,7 +182,12 @@ public class SocialSettingsTests
 		TestHost.Click("GUISettings", "ChangeVolumeMusic");
 		Assert.Equal(0.3f, PrefsUtil.GetFloat("vlm"));
 
+		// The menu music starts on a source that holds no clip yet.
+		AudioSource bgAudio = TestHost.Find("GUISettings").GetComponent<GUISettings>().bgAudio;
+		bgAudio.clip = null;
+		bgAudio.Stop();
 		TestHost.Click("GUISettings", "BtnConfirmClicked");
+		Assert.True(bgAudio.isPlaying);
 		Assert.False(PrefsUtil.GetBool("hvb", true));
 		Assert.False(PrefsUtil.GetBool("cho", true));
 		Assert.True(Active("GUIMainMenu"));
@@ -257,7 +262,7 @@ public class SocialSettingsTests
 		TestHost.Click("DialogRateNow", "BtnNoClicked");
 		Assert.Equal("feedback_msg", TestHost.Label("DialogRateNow/lblMessage"));
 		TestHost.Click("DialogRateNow", "BtnYesClicked");
-		Assert.StartsWith("mailto:support+darkchess_android@studio.example?subject=email_subject (Android Alice - 18000123)", Application.OpenedUrls.Last());
+		Assert.StartsWith("mailto:support+darkchess_android@studio.example?subject=email_subject%20%28Android%20Alice%20-%2018000123%29", Application.OpenedUrls.Last());
 		Assert.True(PrefsUtil.GetBool("com"));
 
 		TestHost.Run("pause");

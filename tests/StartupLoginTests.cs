@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Sfs2X;
 using Sfs2X.Requests;
@@ -271,6 +272,45 @@ public class StartupLoginTests
 			TestHost.Click("DialogNewVersionFound", "BtnYesClicked");
 			Assert.Equal("market://details?id=com.example.app", Application.OpenedUrls.Last());
 			Assert.False(Engine.QuitRequested);
+		}
+	}
+
+	/// <summary>
+	/// The dates kept as text (a game's start, the seen news, the pause, the config check) read back
+	/// the same under a day-first locale whose date and time separators are dots.
+	/// </summary>
+	[Fact]
+	public void SavedDatesReadBackUnderADayFirstLocale()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+		try
+		{
+			TestHost.StartOnlineGame();
+			Assert.True(DateTime.TryParseExact(RejoinDataUtil.GetString(RejoinDataUtil.ReportGameStartTime), "dd/MM/yyyy H/mm/ss",
+				CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime started));
+
+			string info = "{\"nid\": \"7\", \"nin\": 3, \"nti\": \"Spring\", \"nco\": \"Double coins\"}";
+			using (LocalApi api = new LocalApi(new Dictionary<string, string> { { "/dark_chess/get_info.php", info }, { "/dark_chess/get_config.php", "{}" } }))
+			{
+				Launch(() => PrefsUtil.SaveValue("lrn", "NR1_5"));
+				Assert.True(Shown("PanNews"));
+				TestHost.Click("PanNews", "BtnCloseClicked");
+				TestHost.Event("LOGIN", TestHost.LoginJson);
+				TestHost.Wait(5);
+				Assert.Contains("/dark_chess/get_config.php", api.Asked);
+				TestHost.Run("pause");
+				TestHost.Run("resume");
+				Assert.Empty(Engine.Errors);
+				TestHost.Restart();
+				TestHost.Wait(5);
+				Assert.False(Shown("PanNews"));
+				Assert.Empty(Engine.Errors);
+			}
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
 		}
 	}
 

@@ -422,12 +422,12 @@ public class AIController : MonoBehaviour
                     updateSafetyMark(gameController.Grids[x, y].chess, chess_p1, isRedPlayer);
                 }
 
-                // The risky and cannon marks run for every occupied square, not only hidden ones.
-                // updateCannonScore acts only when the square holds a flipped opposing cannon and
-                // then scores that cannon's hidden neighbours.
+                // The risky mark goes only to hidden squares, the ones a flip can pick; the cannon
+                // mark runs for every occupied square. updateCannonScore acts only when the square
+                // holds a flipped opposing cannon and then scores that cannon's hidden neighbours.
                 if (gameController.Grids[x, y].chess != null)
                 {
-                    if (isNotFlippedMostLargeChess(isRedPlayer)) 
+                    if (!gameController.Grids[x, y].chess.IsFlipped && isNotFlippedMostLargeChess(isRedPlayer)) 
                     {
                         updateRiskyFlipMark(gameController.Grids[x, y].chess, chess_p1, isRedPlayer);
                     }
@@ -480,10 +480,24 @@ public class AIController : MonoBehaviour
         blackChessCount[6] = 2;
         blackChessCount[7] = 1;
 
-        // This counts pieces that are not revealed. Captured pieces are not on the grid, so they
-        // stay in the count. Example: 10 revealed pieces leave 22, and if one of them is a red
-        // type-1 piece, red type 1 gets 4/22 ≈ 0.18.
+        // This counts pieces that are not revealed: revealed pieces on the grid and captured ones
+        // (revealed before they were taken) leave the count. Example: 10 revealed pieces leave
+        // 22, and if one of them is a red type-1 piece, red type 1 gets 4/22 ≈ 0.18.
         int unflipedChessCount = 32;
+        List<Chess> chessEatenList = new List<Chess>(gameController.chessEatenList1);
+        chessEatenList.AddRange(gameController.chessEatenList2);
+        foreach (Chess chess in chessEatenList)
+        {
+            if (chess.Owner.isRed)
+            {
+                redChessCount[(int)chess.Type]--;
+            }
+            else
+            {
+                blackChessCount[(int)chess.Type]--;
+            }
+            unflipedChessCount--;
+        }
         for (int x = 0; x < 4; x++)
         {
             for (int y = 0; y < 8; y++)
@@ -1034,21 +1048,20 @@ public class AIController : MonoBehaviour
         Chess nearbyChess_p2 = null;
         Chess nearbyChess_p3 = null;
         Chess nearbyChess_p4 = null;
-        // The strict bounds leave out neighbours in column 0 or 3 and row 0 or 7. Those stay null,
-        // and canMoveTo counts null as an open square.
-        if (targetChess.GetX() + 1 < 3)
+        // Neighbours off the board stay null, and canMoveTo counts null as an open square.
+        if (targetChess.GetX() + 1 <= 3)
         {
             nearbyChess_p2 = grids[targetChess.GetX() + 1, targetChess.GetY()].chess; //right        
         }
-        if (targetChess.GetX() - 1 > 0)
+        if (targetChess.GetX() - 1 >= 0)
         {
             nearbyChess_p4 = grids[targetChess.GetX() - 1, targetChess.GetY()].chess; //left
         }
-        if (targetChess.GetY() + 1 < 7)
+        if (targetChess.GetY() + 1 <= 7)
         {
             nearbyChess_p1 = grids[targetChess.GetX(), targetChess.GetY() + 1].chess; //down
         }
-        if (targetChess.GetY() - 1 > 0)
+        if (targetChess.GetY() - 1 >= 0)
         {
             nearbyChess_p3 = grids[targetChess.GetX(), targetChess.GetY() - 1].chess; //up
         }
@@ -1077,19 +1090,19 @@ public class AIController : MonoBehaviour
         Chess nearbyChess_p2 = null;
         Chess nearbyChess_p3 = null;
         Chess nearbyChess_p4 = null;
-        if (curX + 1 < 3)
+        if (curX + 1 <= 3)
         {
             nearbyChess_p2 = grids[curX + 1, curY].chess; //right        
         }
-        if (curX - 1 > 0)
+        if (curX - 1 >= 0)
         {
             nearbyChess_p4 = grids[curX - 1, curY].chess; //left
         }
-        if (curY + 1 < 7)
+        if (curY + 1 <= 7)
         {
             nearbyChess_p1 = grids[curX, curY + 1].chess; //down
         }
-        if (curY - 1 > 0)
+        if (curY - 1 >= 0)
         {
             nearbyChess_p3 = grids[curX, curY - 1].chess; //up
         }

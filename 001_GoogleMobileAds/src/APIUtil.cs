@@ -136,7 +136,7 @@ public class APIUtil {
 							needAddNew = false;
 
 							if (ts.TotalDays >= newsInterval) {
-								viewedNewList[i] = newsId + "_" + System.DateTime.Now.ToString("MM/dd/yyyy");
+								viewedNewList[i] = newsId + "_" + System.DateTime.Now.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
 								if (removeIndex > -1) {
 									if (removeIndex.ToString() != newsId) {
 										viewedNewList.RemoveAt(removeIndex);
@@ -176,7 +176,7 @@ public class APIUtil {
 	}
 
 	private void AddNewsToSave(List<string> viewedNewList) {
-		string viewedNew = newsId + "_" + System.DateTime.Now.ToString("MM/dd/yyyy");
+		string viewedNew = newsId + "_" + System.DateTime.Now.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
 		viewedNewList.Add(viewedNew);
 		PrefsUtil.SaveStringList("nvd", viewedNewList, false);
 	}
@@ -278,12 +278,14 @@ public class APIUtil {
 		WWW www = new WWW(path);
 		yield return www;
 
-		if (www != null && www.error == null && www.texture != null) {
+		// Each read of www.texture makes a new texture, so it is read once.
+		Texture2D texture = (www != null && www.error == null) ? www.texture : null;
+		if (texture != null) {
 			if (imgPhoto != null) {
-				imgPhoto.mainTexture = www.texture;				
+				imgPhoto.mainTexture = texture;				
 			}
 			// Server photos are cached locally so later loads can skip the network.
-			SavePhotoToFile(www.texture, photoId, false);
+			SavePhotoToFile(texture, photoId, false);
 		}
 	}
 

@@ -136,14 +136,17 @@ public class AdsExitUtil {
 	}
 
 	/// <summary>
-	/// hasBannerAdsInited stays true here, so DisplayAds will not create a new banner afterwards.
+	/// The banner is forgotten with hasBannerAdsInited, so the next DisplayAds creates a new one.
 	/// </summary>
 	public void DestroyExitAds() {
 		if (bannerView != null) {
 			bannerView.OnAdLoaded -= HandleAdLoaded;
 			bannerView.OnAdFailedToLoad -= HandleAdFailedToLoad;
+			bannerView.OnAdOpening -= HandleOnAdOpened;
 			bannerView.Destroy();
+			bannerView = null;
 		}
+		hasBannerAdsInited = false;
 	}
 
 	public void CheckExitScreenAdsCachedTime() {

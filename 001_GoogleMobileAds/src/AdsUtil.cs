@@ -208,6 +208,11 @@ public class AdsUtil
 			// Clears the enter-room flag so a later load of this end-game ad cannot trigger
 			// GoToRoom.
 			GameUtil.GetInstance ().interstitialForFreeEnterRoom = false;
+			// The interstitial held from before is released before it is replaced.
+			if (interstitialAd != null) {
+				interstitialAd.OnAdClosed -= OnEndGameInterstitialClose;
+				interstitialAd.Destroy ();
+			}
 			if (isTablet) {
 				interstitialAd = new InterstitialAd ("YOUR_TABLET_INTERSTITIAL_AD_UNIT_ID");
 			} else {
@@ -266,9 +271,11 @@ public class AdsUtil
 
 		if (this.interstitialAd != null) {
 			// Detaches from the previous ad so its late callbacks cannot run GoToRoom for this
-			// request.
+			// request, and releases it.
 			this.interstitialAd.OnAdLoaded -= this.InterstitialForEnterRoomLoaded;
 			this.interstitialAd.OnAdFailedToLoad -= this.InterstitialForEnterRoomFailedToLoad;
+			this.interstitialAd.OnAdClosed -= this.OnEndGameInterstitialClose;
+			this.interstitialAd.Destroy();
 		}
 
 		this.interstitialAd = new InterstitialAd("YOUR_ENTER_ROOM_INTERSTITIAL_AD_UNIT_ID");

@@ -207,9 +207,9 @@ public class AudioUtil{
 
 
 				if (audioClip != null) {
-					// Restarts only when the clip differs, so returning to the menu does not
-					// restart the same track.
-					if (bgAudio.clip.name != audioClip.name) {
+					// Restarts only when the clip differs (or none is set yet), so returning to the
+					// menu does not restart the same track.
+					if (bgAudio.clip == null || bgAudio.clip.name != audioClip.name) {
 						bgAudio.clip = audioClip;
 						bgAudio.Play();
 					} else if (!bgAudio.isPlaying) {

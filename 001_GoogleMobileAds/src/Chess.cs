@@ -158,13 +158,13 @@ public class Chess : MonoBehaviour {
 		}
 	}
 	/// <summary>
-	/// Waits a fixed .2 seconds regardless of delay, then parks the victim off-screen at y 500.
+	/// Waits delay seconds, then parks the victim off-screen at y 500.
 	/// </summary>
 	private IEnumerator HideChessEaten(GameController gameController, Chess chessEaten, float delay) {
-		yield return new WaitForSeconds(.2f);
+		yield return new WaitForSeconds(delay);
 		chessEaten.transform.localPosition = new Vector3(0, 500, chessEaten.transform.localPosition.z);
 		// For a cannon the king effects play here, after the delay, rather than in Eat.
-		if (type == ChessType.Cannon) {
+		if (type == ChessType.Cannon && gameController != null) {
 			if (chessEaten.type == ChessType.King) {
 				gameController.PlaySoundEffect(SoundEffectType.KingDead);
 				gameController.PlayKingKilledEffect();

@@ -34,12 +34,14 @@ public class CoinEffectController : MonoBehaviour {
     }
     
     /// <summary>
-    /// The text is set before enabling, because OnEnable starts the effect.
+    /// The text is set before enabling, because OnEnable starts the effect; an effect still
+    /// showing is switched off first so that it starts again.
     /// </summary>
     public void Play(int coinsAdded)
     {
         lblCoins.text = "+" + coinsAdded;
         
+        this.gameObject.SetActive(false);
         this.gameObject.SetActive(true);
     }
     

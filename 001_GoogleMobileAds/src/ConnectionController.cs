@@ -502,7 +502,7 @@ public class ConnectionController : MonoBehaviour
 
             // The date is written in the same "MM/dd/yyyy" pattern that is parsed above. Any
             // change must be made to both, or every later parse fails and forces an upload.
-            PrefsUtil.SaveValue ("ldt", DateTime.Now.ToString("MM/dd/yyyy"));
+            PrefsUtil.SaveValue ("ldt", DateTime.Now.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture));
             PrefsUtil.SaveValue ("ldv", "2.8.5");
         }
     }

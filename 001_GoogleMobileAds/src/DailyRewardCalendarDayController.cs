@@ -42,7 +42,7 @@ public class DailyRewardCalendarDayController : MonoBehaviour {
 	}
 
 	public void HideTick() {
-		if(goTickSticker.activeInHierarchy) {
+		if(goTickSticker.activeSelf) {
 			goTickSticker.SetActive(false);
 		}
 	}
@@ -52,7 +52,7 @@ public class DailyRewardCalendarDayController : MonoBehaviour {
 	}
 
 	public void HideReSigninSticker() {
-		if(goResigninSticker.activeInHierarchy) {
+		if(goResigninSticker.activeSelf) {
 			goResigninSticker.SetActive(false);
 		}
 	}

@@ -15,7 +15,7 @@ public class DailyRewardConsectiveSignItem : MonoBehaviour {
 			}
 		}
 		else {
-			if(imgTick.activeInHierarchy) {
+			if(imgTick.activeSelf) {
 				imgTick.SetActive(false);
 			}
 		}

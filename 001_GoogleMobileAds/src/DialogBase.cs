@@ -81,6 +81,7 @@ public class DialogBase : MonoBehaviour {
 		
 		if (showImmediately) {
 			transform.localPosition = new Vector3(transform.localPosition.x, 0, transform.localPosition.z);
+			DialogActive();
 		} else if (isEndGameDialog) {
 			transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
 			transform.DOScale(new Vector3(1f, 1f, 1f), 0.8f).SetEase(Ease.InCubic).OnComplete(DialogActive);

@@ -152,8 +152,8 @@ public class DialogChat : MonoBehaviour {
 		// row 0 gives 1 and 2, row 1 gives 3 and 4.
 		int row = 5-Mathf.RoundToInt((pos3D.y+226)/60);
 
-		// Row 6 passes this check even though only rows 0 to 5 come from the formula's layout.
-		if(row > -1 && row < 7) {
+		// Only rows 0 to 5 hold sentences.
+		if(row > -1 && row < 6) {
 			string userSentenceId = "sentence_" + (col+row*2+1);
 
 			gameSFSController.ShowSentence(userSentenceId, true, true);

@@ -37,8 +37,8 @@ public class DialogGameRecordDetail : MonoBehaviour {
 			lblOpponentColor.text = Localization.Get("record_p1");
 		}
 
-		// This call must run before the isWon check below, since GetReasonStr sets isWon. On a
-		// draw it returns early and leaves isWon from the previous Show.
+		// This call must run before the isWon check below, since GetReasonStr sets isWon (false
+		// on a draw).
 		lblReason.text = GetReasonStr(reason, lblStatus.text, itemIndex);
 
 		// Zero or negative change goes in red with no sign; positive goes in blue with '+', e.g.
@@ -116,6 +116,7 @@ public class DialogGameRecordDetail : MonoBehaviour {
 	/// </summary>
 	private string GetReasonStr(string reason, string statusText, int itemIndex){
 		if(statusText == Localization.Get("draw")){
+			isWon = false;
 			return Localization.Get("record_draw");
 		}
 

@@ -37,7 +37,7 @@ public class DialogMessage2 : DialogBase {
 
 	/// <summary>
 	/// Both buttons start with the same callback, which gets the clicked button's name. An empty
-	/// _buttonNames leaves the old labels and layout in place.
+	/// _buttonNames leaves the old labels and layout in place, and a click passes the label's text.
 	/// </summary>
 	public void ShowDialog(string title, string message, string[] _buttonNames, Action<string> _onClickAction, bool _immediately, bool _isMostTopDialog){
 		lblTitle.text = title;
@@ -72,7 +72,7 @@ public class DialogMessage2 : DialogBase {
 		yield return new WaitForSeconds(0.1f);
 
 		if(onClickAction1 != null){
-			onClickAction1(buttonNames[0]);
+			onClickAction1(buttonNames.Length > 0 ? buttonNames[0] : lblButton1.text);
 		}
 
 		HideDialog(false);
@@ -86,8 +86,9 @@ public class DialogMessage2 : DialogBase {
 		yield return new WaitForSeconds(0.1f);
 
 		if(onClickAction2 != null){
-			// This needs at least two button names; SetBtn2HideDialog makes button 2 just close.
-			onClickAction2(buttonNames[1]);
+			// With fewer than two button names it passes the label's text; SetBtn2HideDialog makes
+			// button 2 just close.
+			onClickAction2(buttonNames.Length > 1 ? buttonNames[1] : lblButton2.text);
 		}
 
 		HideDialog(false);

@@ -22,7 +22,7 @@ public class DialogRateNow : DialogBase
 		{
 			// Stores today's date so the prompt can be spaced out; with no signed-in player the
 			// loading scene is shown instead.
-			PrefsUtil.SaveValue("drd", System.DateTime.Now.ToString("MM/dd/yyyy"), false);
+			PrefsUtil.SaveValue("drd", System.DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture), false);
 		}
 		else
 		{

@@ -9,6 +9,10 @@ public class FacebookController : MonoBehaviour
 {
     private GUIMainMenu guiMainMenu;
     GameUtil gameUtil;
+    // The profile request is retried each second; after this many failures in a row the login
+    // is reported as failed.
+    private const int GET_MY_INFO_TRIES = 5;
+    private int getMyInfoFailures;
 
     void Start()
     {
@@ -67,6 +71,7 @@ public class FacebookController : MonoBehaviour
         if (FB.IsLoggedIn)
         {
             loginStatus = 1;
+            getMyInfoFailures = 0;
             FB.API("/me?fields=name,first_name,last_name,email", HttpMethod.GET, GetUserFBInfoCallback);
             gameUtil.TrackEvent("fb_login_success", "fb_id", AccessToken.CurrentAccessToken.UserId);
         }
@@ -105,7 +110,14 @@ public class FacebookController : MonoBehaviour
     {
         if (result != null && result.Error != null)
         {
-            StartCoroutine(GetMyInfoAgain());
+            if (++getMyInfoFailures < GET_MY_INFO_TRIES)
+            {
+                StartCoroutine(GetMyInfoAgain());
+            }
+            else
+            {
+                FailedToBindFacebook();
+            }
             return;
         }
         else if (result != null && result.RawResult != string.Empty && this.gameObject.activeInHierarchy)
@@ -233,6 +245,10 @@ public class FacebookController : MonoBehaviour
                 PrefsUtil.SaveValue("fse", true, false);
                 gameUtil.CleanDailyRewardCachedData();
                 gameUtil.lastLoadSystemMailTime = DateTime.MinValue;
+            }
+            else
+            {
+                FailedToBindFacebook();
             }
         }
         else

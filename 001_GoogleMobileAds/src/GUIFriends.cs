@@ -581,7 +581,7 @@ public class GUIFriends : GUIBase
 	public void OnSendFriendInvitationResponse(ISFSObject sfsObj)
 	{
 		this.dialogFriendSearch.lblSearchKey.value = string.Empty;
-		if (!this.dialogFriendSearch.gameObject.activeInHierarchy)
+		if (this.dialogFriendSearch.gameObject.activeInHierarchy)
 		{
 			this.dialogFriendSearch.gameObject.SetActive(false);
 		}

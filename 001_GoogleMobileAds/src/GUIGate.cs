@@ -43,6 +43,9 @@ public class GUIGate : MonoBehaviour {
 		statusText = Localization.Get("loading_nd");
 		SetLabelPosition();
 
+		// A slide-out still running from HideGate(false) must not move or disable the gate now shown.
+		StopCoroutine ("DisableWithDelay");
+		DOTween.Kill ("DialogRejoin_ShowOut");
 		StartCoroutine (ShowGateCoroutine (isImmediately));
 	}
 
@@ -101,6 +104,7 @@ public class GUIGate : MonoBehaviour {
 		if (btnBack.activeInHierarchy) {
 			btnBack.SetActive(false);
 		}
+		isBackButtonActive = false;
 
 		if (!isImmediately) {
 			// This tween and the 0.75s wait in DisableWithDelay share a length; if one changes,
@@ -131,8 +135,8 @@ public class GUIGate : MonoBehaviour {
 	private void Update() {
 		UpdateDots ();
 
-		// The flag is cleared on every enable and set only by ShowBackButton, so Escape works only
-		// after that call.
+		// The flag is cleared on every enable and hide of the back button and set only by
+		// ShowBackButton, so Escape works only while the button shows.
 		if (isBackButtonActive) {
 			if (Input.GetKeyUp (KeyCode.Escape)) {
 				BtnBackClicked ();
@@ -202,6 +206,7 @@ public class GUIGate : MonoBehaviour {
 	/// </summary>
 	public void HideBackButton(){
 		btnBack.SetActive (false);
+		isBackButtonActive = false;
 	}
 	#endregion
 }

@@ -879,8 +879,8 @@ public class GUILobby : MonoBehaviour {
 		{
 			this.smartFox.Send(new JoinRoomRequest(this.playAgainRoomID, this.playAgainRoomPassword));
 		}
-		// Reset after sending, so a later resend of the same room info is handled again.
-		this.playAgainRoomID = -1;
+		// playAgainRoomID is kept after sending, so the inviter's resends of the same room info
+		// are ignored (OnPlayAgainRoomInfoReceived).
 	}
 
 	private void CreateFriendRoom()

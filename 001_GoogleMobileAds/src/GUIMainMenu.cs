@@ -353,11 +353,11 @@ public class GUIMainMenu : MonoBehaviour {
             this.RefreshVIPDisplay();
         }
 
-        // player is dereferenced below without a null check, so a null player throws here.
+        // A null player leaves the name as it is; the page redirect and the dialogs still run.
         if (!this.RedirectPage())
         {
         
-            if (this.NeedUpdateName(player.ID))
+            if (player != null && this.NeedUpdateName(player.ID))
             {
                 // While punishment type 2 has hours remaining, naming is blocked and the current
                 // nickname is kept.
@@ -375,7 +375,7 @@ public class GUIMainMenu : MonoBehaviour {
                     return;
                 }
             }
-            else
+            else if (player != null)
             {
                 this.lblPlayerName.text = player.NickName;
             }
@@ -383,7 +383,7 @@ public class GUIMainMenu : MonoBehaviour {
             this.ShowDialogAfterLogin();
 
         }
-        else
+        else if (player != null)
         {
             this.lblPlayerName.text = player.NickName;
         }

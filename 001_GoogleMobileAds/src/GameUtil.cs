@@ -687,12 +687,12 @@ public class GameUtil
         if (isInappProblem)
         {
             sb.Append(newline);
-            sb.Append("Order ID: " + orderID);
+            sb.Append("Order ID: " + EscapeMail(orderID));
         }
         else
         {
             sb.Append(newline);
-            sb.Append("Room ID: " + roomID);
+            sb.Append("Room ID: " + EscapeMail(roomID));
         }
 
         // The "_vp" tag is added when ads are switched off, which sends the mail to a separate
@@ -711,7 +711,7 @@ public class GameUtil
         {
             supportEmail = "support+darkchess_android" + vpStatus + "@studio.example";
         }
-        Application.OpenURL("mailto:" + supportEmail + "?subject=" + subject + "&body=" + sb.ToString());
+        Application.OpenURL("mailto:" + supportEmail + "?subject=" + EscapeMail(subject) + "&body=" + sb.ToString());
     }
 
     private string EscapeMail(string message)
@@ -1191,9 +1191,12 @@ public class GameUtil
 
     public int GetRemoteConfigValue(string key, int defualtValue)
     {
-        // TryParse overwrites the default even when it fails, so a missing or non-numeric value
-        // returns 0, not the default passed in. NeedDisplayInterstitial clamps for this.
-        int.TryParse(Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue(key).StringValue, out defualtValue);
+        // A missing or non-numeric value keeps the default passed in.
+        int remoteValue;
+        if (int.TryParse(Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue(key).StringValue, out remoteValue))
+        {
+            return remoteValue;
+        }
         return defualtValue;
     }
 

@@ -57,9 +57,10 @@ public class HistoryController : MonoBehaviour
         {
             if (gameUtil.replayId == 0)
             {
-                replayList = HistoryPrefsUtil.GetStringList("HistoryNow", false);
-                if (replayList != null && replayList.Count > 1)
+                List<string> savedReplayList = HistoryPrefsUtil.GetStringList("HistoryNow", false);
+                if (savedReplayList != null && savedReplayList.Count > 1)
                 {
+                    replayList = savedReplayList;
                     LoadReplay();
                 }
                 // When replaying the last game the save board starts closed; any saved slot opens
@@ -124,7 +125,7 @@ public class HistoryController : MonoBehaviour
         {
             // Slot 1's label comes from field 3 of the stored head.
             string[] tmpRecordHead = tmpHistoryString1[0].Split('|');
-            if (tmpRecordHead[3] == null)
+            if (string.IsNullOrEmpty(tmpRecordHead[3]))
             {
                 lblRecord1.text = Localization.Get("replay_btn_record_1");
             }
@@ -591,10 +592,10 @@ public class HistoryController : MonoBehaviour
         }
 
         //update arrow
-        if (replayList[0][0].ToString() == "1")
+        if (replayList[0].Split('|')[2] == "1")
         {
             // Odd and even steps alternate the side the move arrow points to; the parity is
-            // flipped depending on the head check.
+            // flipped when the head's red flag (field 2) says the local player was red.
             if (k % 2 == 1)
             {
                 playerInfoController.MoveImgAction(true);
@@ -1104,10 +1105,11 @@ public class HistoryController : MonoBehaviour
         // When the game just ended the last-game button only serves saving, so it cannot load
         // here.
         gameUtil.replayId = 0;
-        replayList = HistoryPrefsUtil.GetStringList("HistoryNow", false);
+        List<string> savedReplayList = HistoryPrefsUtil.GetStringList("HistoryNow", false);
         // A list with only a head cannot be replayed, so at least two entries are required.
-        if (replayList != null && replayList.Count > 1)
+        if (savedReplayList != null && savedReplayList.Count > 1)
         {
+            replayList = savedReplayList;
             //open
             LoadReplay();
         }
@@ -1119,9 +1121,11 @@ public class HistoryController : MonoBehaviour
         if (!gameUtil.isReplayAfterPlaying)
         {
             gameUtil.replayId = 1;
-            replayList = HistoryPrefsUtil.GetStringList("History1", false);
-            if (replayList != null)
+            List<string> savedReplayList = HistoryPrefsUtil.GetStringList("History1", false);
+            // An empty slot leaves the replay on the board, and its list, as they are.
+            if (savedReplayList != null)
             {
+                replayList = savedReplayList;
                 //open
                 LoadReplay();
             }
@@ -1196,9 +1200,11 @@ public class HistoryController : MonoBehaviour
         if (!gameUtil.isReplayAfterPlaying)
         {
             gameUtil.replayId = 2;
-            replayList = HistoryPrefsUtil.GetStringList("History2", false);
-            if (replayList != null)
+            List<string> savedReplayList = HistoryPrefsUtil.GetStringList("History2", false);
+            // An empty slot leaves the replay on the board, and its list, as they are.
+            if (savedReplayList != null)
             {
+                replayList = savedReplayList;
                 //open
                 LoadReplay();
             }
@@ -1255,9 +1261,11 @@ public class HistoryController : MonoBehaviour
         if (!gameUtil.isReplayAfterPlaying)
         {
             gameUtil.replayId = 3;
-            replayList = HistoryPrefsUtil.GetStringList("History3", false);
-            if (replayList != null)
+            List<string> savedReplayList = HistoryPrefsUtil.GetStringList("History3", false);
+            // An empty slot leaves the replay on the board, and its list, as they are.
+            if (savedReplayList != null)
             {
+                replayList = savedReplayList;
                 //open
                 LoadReplay();
             }
@@ -1311,9 +1319,11 @@ public class HistoryController : MonoBehaviour
         if (!gameUtil.isReplayAfterPlaying)
         {
             gameUtil.replayId = 4;
-            replayList = HistoryPrefsUtil.GetStringList("History4", false);
-            if (replayList != null)
+            List<string> savedReplayList = HistoryPrefsUtil.GetStringList("History4", false);
+            // An empty slot leaves the replay on the board, and its list, as they are.
+            if (savedReplayList != null)
             {
+                replayList = savedReplayList;
                 //open
                 LoadReplay();
             }
@@ -1368,9 +1378,11 @@ public class HistoryController : MonoBehaviour
         if (!gameUtil.isReplayAfterPlaying)
         {
             gameUtil.replayId = 5;
-            replayList = HistoryPrefsUtil.GetStringList("History5", false);
-            if (replayList != null)
+            List<string> savedReplayList = HistoryPrefsUtil.GetStringList("History5", false);
+            // An empty slot leaves the replay on the board, and its list, as they are.
+            if (savedReplayList != null)
             {
+                replayList = savedReplayList;
                 //open
                 LoadReplay();
             }

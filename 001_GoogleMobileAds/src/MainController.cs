@@ -32,7 +32,7 @@ public class MainController : MonoBehaviour
         {
             // The pause moment is stored as text in this fixed format; CheckTimePaused parses it
             // back on resume to measure how long the app was away.
-            PrefsUtil.SaveValue("lvt", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"), false);
+            PrefsUtil.SaveValue("lvt", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), false);
 
             ReportUtil reportUtil = ReportUtil.GetInstance();
             
@@ -152,7 +152,7 @@ public class MainController : MonoBehaviour
         {
             // Parse reads the text written by OnApplicationPause; a failed parse throws here and
             // the pause is not reported.
-            System.DateTime lastTimeVisitDateTime = System.DateTime.Parse(lastTimeVisit);
+            System.DateTime lastTimeVisitDateTime = System.DateTime.Parse(lastTimeVisit, System.Globalization.CultureInfo.InvariantCulture);
             System.TimeSpan currentTimeSpan = System.DateTime.Now - lastTimeVisitDateTime;
             
             // Example: paused at 10:00:00 and resumed at 10:02:30 gives 150 seconds.
@@ -265,7 +265,7 @@ public class MainController : MonoBehaviour
         // in prefs are used, as the empty argument suggests.
         if(lastTimeCheckConfig.Equals(string.Empty) == false)
         {
-            System.DateTime lastTimeVisitDateTime = System.DateTime.Parse(lastTimeCheckConfig);
+            System.DateTime lastTimeVisitDateTime = System.DateTime.Parse(lastTimeCheckConfig, System.Globalization.CultureInfo.InvariantCulture);
             System.TimeSpan currentTimeSpan = System.DateTime.Now - lastTimeVisitDateTime;
             
             float totalHoursPaused = (float)currentTimeSpan.TotalHours;
@@ -325,7 +325,7 @@ public class MainController : MonoBehaviour
             
             // The check time is saved whenever the request succeeds, even if the body was empty,
             // so an empty reply also waits 24 hours before the next try.
-            PrefsUtil.SaveValue("luc", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"), false);
+            PrefsUtil.SaveValue("luc", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), false);
         }
         
         shopUtil.InitFirstPurchaseBonus(firstPurchaseBonsStr);

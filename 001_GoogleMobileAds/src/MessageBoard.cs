@@ -18,6 +18,8 @@ public class MessageBoard : MessageBase {
 
 	private bool isShowingDrawRequestDialog;
 	private bool isShowingPassDialog;
+	// The running AutoHideDialog; it belongs to the message shown and ends with it.
+	private Coroutine autoHideCoroutine;
 
 	public bool IsShowingPassDialog {
 		get {
@@ -32,6 +34,9 @@ public class MessageBoard : MessageBase {
 		if (!isShowingPassDialog) {
 
 			messgaeType = _messageType;
+			if (autoHideCoroutine != null) {
+				StopCoroutine(autoHideCoroutine);
+			}
 
 			// The board is shown before its text and buttons are filled in.
 			DisplayMessage();
@@ -74,7 +79,7 @@ public class MessageBoard : MessageBase {
 			// Only timed messages hide themselves; the pass dialog waits for a button or
 			// AutoHidePassDialog.
 			if (timeToAutoHide > 0 && gameObject != null) {
-				StartCoroutine(AutoHideDialog(timeToAutoHide, autoReply));
+				autoHideCoroutine = StartCoroutine(AutoHideDialog(timeToAutoHide, autoReply));
 			}
 			lblMessage.text = strMessage;
 
@@ -104,9 +109,8 @@ public class MessageBoard : MessageBase {
 			}
 		}
 		else {
-			// messgaeType still holds the type from before the pass dialog, so this branch fires
-			// only if that earlier message was a draw request.
-			if (messgaeType == BoardMessageType.DrawRequest) {
+			// messgaeType stays Pass; a draw request arriving now is declined at once.
+			if (_messageType == BoardMessageType.DrawRequest) {
 				AutoReplyDrawRequestOnPass();
 			}
 		}
@@ -115,8 +119,8 @@ public class MessageBoard : MessageBase {
 	IEnumerator AutoHideDialog(float timeToAutoHide, bool autoReply) {
 		yield return new WaitForSeconds(timeToAutoHide);
 
-		// After 10 seconds an unanswered draw request is declined; this runs even if the board is
-		// already inactive.
+		// After 10 seconds an unanswered draw request is declined. A button or a later message
+		// stops this timer first.
 		if (autoReply && (messgaeType == BoardMessageType.DrawRequest)) {
 			gameSFSController.ReplyDrawRequest(false);
 		}
@@ -150,6 +154,9 @@ public class MessageBoard : MessageBase {
 
 	IEnumerator BtnYesClickedCoroutine() {
 		yield return new WaitForSeconds(0.1f);
+		if (autoHideCoroutine != null) {
+			StopCoroutine(autoHideCoroutine);
+		}
 		// A draw accept or resign ends the game, so the banner is suppressed when the board hides.
 		if ((messgaeType == BoardMessageType.DrawRequest) || (messgaeType == BoardMessageType.ResignConfirm)) {
 			shouldShowBanner = false;
@@ -179,6 +186,9 @@ public class MessageBoard : MessageBase {
 
 	IEnumerator BtnNoClickedCoroutine() {
 		yield return new WaitForSeconds(0.1f);
+		if (autoHideCoroutine != null) {
+			StopCoroutine(autoHideCoroutine);
+		}
 		isShowingDrawRequestDialog = false;
 		HideMessage();
 

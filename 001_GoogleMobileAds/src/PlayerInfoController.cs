@@ -155,7 +155,7 @@ public class PlayerInfoController : MonoBehaviour
 
 	public void MoveImgAction(bool isLeft)
 	{
-		imgAction.transform.position = imgActionPosPlayer2.position;
+		imgAction.transform.position = isLeft ? imgActionPosPlayer1.position : imgActionPosPlayer2.position;
 	}
 	public void InitPlayerInfoDisplay(bool isOnline)
 	{

@@ -35,7 +35,7 @@ public class QuickDialogController : MonoBehaviour {
 		DOTween.ToAlpha(()=> ImgBg.color, x=> ImgBg.color = x, 1, 0.3f).SetDelay(0).SetEase(Ease.Linear);
 		// Toast fades in over 0.3 s, stays about 1 s, fades out over 0.3 s and then destroys
 		// itself.
-		DOTween.ToAlpha(()=> label.color, x=> label.color = x, 3, 0.3f).SetDelay(0).SetEase(Ease.Linear).OnComplete(Hide);
+		DOTween.ToAlpha(()=> label.color, x=> label.color = x, 1, 0.3f).SetDelay(0).SetEase(Ease.Linear).OnComplete(Hide);
 	}
 
 	void Hide() {

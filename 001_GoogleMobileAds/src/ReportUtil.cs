@@ -73,7 +73,7 @@ public class ReportUtil
         CleanSBTemp();
 
         gameStartTime = DateTime.Now;
-        RejoinDataUtil.SaveValue(RejoinDataUtil.ReportGameStartTime, gameStartTime.ToString("dd/MM/yyyy H/mm/ss"));
+        RejoinDataUtil.SaveValue(RejoinDataUtil.ReportGameStartTime, gameStartTime.ToString("dd/MM/yyyy H/mm/ss", CultureInfo.InvariantCulture));
         
         if (players != null && players.Length == 2)
         {
@@ -537,7 +537,7 @@ public class ReportUtil
             reportedPlayerCountLeft = 0;
         }
         PrefsUtil.SaveValue(PrefsUtil.ReportPlayerCountLeft, reportedPlayerCountLeft);
-        PrefsUtil.SaveValue(PrefsUtil.LastReportPlayerDate, DateTime.Now.ToString("MM/dd/yyyy"));
+        PrefsUtil.SaveValue(PrefsUtil.LastReportPlayerDate, DateTime.Now.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture));
     }
 
     /// <summary>

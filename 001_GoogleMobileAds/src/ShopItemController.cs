@@ -152,7 +152,7 @@ public class ShopItemController : MonoBehaviour
 
 			if (isBankrupted)
 			{
-				if (shopItemOrderID > 0 && (shopItemOrderID + 1) < shopItemPositions.Length)
+				if (shopItemOrderID > 0 && (shopItemOrderID + 3) < shopItemPositions.Length)
 				{
 					targetPosition = shopItemPositions[shopItemOrderID + 3];
 				}

@@ -200,7 +200,7 @@ public class ShopUtil {
 		ShowPurchasingDialog();		
 		if(shopItem != null && pid != string.Empty && purchaseData != null){		
 			// Kept as a local copy because orderIDCached is shared and may be overwritten by
-			// another report before the failure event is logged.
+			// another report before the purchase log and the failure event are written.
 			orderIDCached = purchaseData.OrderID;
 			orderIDTmp = orderIDCached;
 			if(!isResend){	//not resend, save to prefs
@@ -264,7 +264,7 @@ public class ShopUtil {
 					errorMsg = "www error: " + www.error;
 				}
 			}
-			AddToPurchaseLog(pid, shopItem, orderIDCached, isResend, isSuccess, errorMsg);
+			AddToPurchaseLog(pid, shopItem, orderIDTmp, isResend, isSuccess, errorMsg);
 		}else{			
 			errorMsg = "Wrong Purchase Data";
 			yield return null;

@@ -112,7 +112,7 @@ public class SystemMailRowController : MonoBehaviour {
 		imgIcon.spriteName = "icon_P";
 		lblButtonText.text = Localization.Get ("fc_visit", true);
 		lblTitle.text = Localization.Get ("m_b_global_mail", true);
-		string content = mail.Message;
+		string content = mail.Message ?? string.Empty;
 		// Newlines are flattened and the preview is cut to 20 characters plus "..", so the row
 		// stays on one line.
 		content = content.Replace ("\n", " ");
