@@ -180,6 +180,18 @@ public class ShopCoinsTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	/// <summary>With 200 coins or less the packs move down below the bankrupt packs; a promotion's
+	/// order past the rows keeps its pack at the top.</summary>
+	[Fact]
+	public void ALowBalanceShopPlacesThePromotedPacksBelowTheBankruptOnes()
+	{
+		LogIn(150, "\"ptd\": 3, \"prt\": 10, \"pbr\": \"\", \"pos\": \"7,1,2,3,4,5\"");
+		TestHost.Click("GUIMainMenu", "BtnShopClicked");
+		Assert.Equal(0f, TestHost.Find("GUIShop/0").transform.localPosition.y);
+		Assert.Equal(-460f, TestHost.Find("GUIShop/1").transform.localPosition.y);
+		Assert.Empty(Engine.Errors);
+	}
+
 	[Fact]
 	public void PurchaseChecks()
 	{
