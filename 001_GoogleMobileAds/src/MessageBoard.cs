@@ -34,9 +34,7 @@ public class MessageBoard : MessageBase {
 		if (!isShowingPassDialog) {
 
 			messgaeType = _messageType;
-			if (autoHideCoroutine != null) {
-				StopCoroutine(autoHideCoroutine);
-			}
+			StopAutoHideDialog();
 
 			// The board is shown before its text and buttons are filled in.
 			DisplayMessage();
@@ -131,6 +129,12 @@ public class MessageBoard : MessageBase {
 		}
 	}
 
+	void StopAutoHideDialog() {
+		if (autoHideCoroutine != null) {
+			StopCoroutine(autoHideCoroutine);
+		}
+	}
+
 	/// <summary>
 	/// Clears the flag before replying so a later pass or timeout does not decline the same request
 	/// twice.
@@ -154,9 +158,7 @@ public class MessageBoard : MessageBase {
 
 	IEnumerator BtnYesClickedCoroutine() {
 		yield return new WaitForSeconds(0.1f);
-		if (autoHideCoroutine != null) {
-			StopCoroutine(autoHideCoroutine);
-		}
+		StopAutoHideDialog();
 		// A draw accept or resign ends the game, so the banner is suppressed when the board hides.
 		if ((messgaeType == BoardMessageType.DrawRequest) || (messgaeType == BoardMessageType.ResignConfirm)) {
 			shouldShowBanner = false;
@@ -186,9 +188,7 @@ public class MessageBoard : MessageBase {
 
 	IEnumerator BtnNoClickedCoroutine() {
 		yield return new WaitForSeconds(0.1f);
-		if (autoHideCoroutine != null) {
-			StopCoroutine(autoHideCoroutine);
-		}
+		StopAutoHideDialog();
 		isShowingDrawRequestDialog = false;
 		HideMessage();
 
