@@ -54,7 +54,7 @@ public class SocialSettingsTests
 		TestHost.Run("tap GUISettings/settingsRowsParent/" + row + " " + x + " 0");
 	}
 
-	/// <summary>Job 28: the tenth win in a row shows its toast once and is kept as achieved.</summary>
+	/// <summary>The tenth win in a row shows its toast once and is kept as achieved.</summary>
 	[Fact]
 	public void TheTenthWinInARowShowsTheAchievementToast()
 	{
@@ -71,7 +71,7 @@ public class SocialSettingsTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	/// <summary>Job 29: the friend list from the buddy list, the messages, a search and add, the info, a delete.</summary>
+	/// <summary>The friend list from the buddy list, the messages, a search and add, the info, a delete.</summary>
 	[Fact]
 	public void FriendsAreListedSearchedAddedShownAndDeleted()
 	{
@@ -109,7 +109,7 @@ public class SocialSettingsTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	/// <summary>Job 32: the mails listed, a referral mail claimed, a global notice read.</summary>
+	/// <summary>The mails listed, a referral mail claimed, a global notice read.</summary>
 	[Fact]
 	public void SystemMailsAreListedClaimedAndRead()
 	{
@@ -141,7 +141,7 @@ public class SocialSettingsTests
 	}
 
 	/// <summary>
-	/// Job 33: my code from my id, the progress, and a friend's code entered for the reward. Fails now
+	/// My code from my id, the progress, and a friend's code entered for the reward. Fails now
 	/// (NullReferenceException in GUIReferral.RefreshDisplay): the host's indicator row holds no slots.
 	/// </summary>
 	[Fact]
@@ -164,7 +164,7 @@ public class SocialSettingsTests
 		Assert.False(Active("GUIReferral/panEnterCode"));
 	}
 
-	/// <summary>Job 34: the rows and the slider change the settings, Confirm saves them; the other buttons.</summary>
+	/// <summary>The rows and the slider change the settings, Confirm saves them; the other buttons.</summary>
 	[Fact]
 	public void SettingsAreChangedThenSavedOnConfirm()
 	{
@@ -203,7 +203,7 @@ public class SocialSettingsTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	/// <summary>Section 3: Confirm keeps a language the player did not touch.</summary>
+	/// <summary>Confirm keeps a language the player did not touch.</summary>
 	[Fact]
 	public void ConfirmKeepsTheLanguageWhenAnotherRowChanged()
 	{
@@ -216,7 +216,7 @@ public class SocialSettingsTests
 		Assert.Equal("SimplifiedChinese", Localization.language);
 	}
 
-	/// <summary>Job 34: the personal info and the earned achievements show; Confirm checks the name, then sends and saves a change.</summary>
+	/// <summary>The personal info and the earned achievements show; Confirm checks the name, then sends and saves a change.</summary>
 	[Fact]
 	public void ThePersonalInfoIsShownCheckedAndSavedOnConfirm()
 	{
@@ -248,7 +248,7 @@ public class SocialSettingsTests
 		}
 	}
 
-	/// <summary>Job 35: the second win today offers the rate dialog; "No" then "Yes" writes the feedback mail.</summary>
+	/// <summary>The second win today offers the rate dialog; "No" then "Yes" writes the feedback mail.</summary>
 	[Fact]
 	public void TheSecondWinTodayAsksForARatingAndSendsFeedback()
 	{
@@ -274,7 +274,7 @@ public class SocialSettingsTests
 		Assert.StartsWith("mailto:support+darkchess_android_purchase@", Application.OpenedUrls.Last());
 	}
 
-	/// <summary>Section 3: the friend search and the referral code refuse bad input without asking the server.</summary>
+	/// <summary>The friend search and the referral code refuse bad input without asking the server.</summary>
 	[Fact]
 	public void BadSearchesAndCodesAreRefusedLocally()
 	{
@@ -310,7 +310,7 @@ public class SocialSettingsTests
 		Assert.Equal(0, SentCount("ar.er"));
 	}
 
-	/// <summary>Section 3: a mail claim is sent once however often it is tapped; a mail of 0 coins is not sent.</summary>
+	/// <summary>A mail claim is sent once however often it is tapped; a mail of 0 coins is not sent.</summary>
 	[Fact]
 	public void MailClaimsAreSentOnceAndNotForNothing()
 	{

@@ -34,7 +34,7 @@ public class StartupLoginTests
 		return TestHost.Find(name).activeInHierarchy;
 	}
 
-	/// <summary>Job 1: the staggered start-up steps, pause and resume, and quit closing the session.</summary>
+	/// <summary>The staggered start-up steps, pause and resume, and quit closing the session.</summary>
 	[Fact]
 	public void StartUpRunsItsStepsThenPauseAndQuitCloseTheSession()
 	{
@@ -60,7 +60,7 @@ public class StartupLoginTests
 		}
 	}
 
-	/// <summary>Job 2: a failed connect offers a retry, which logs in as guest; the id the server gives is kept.</summary>
+	/// <summary>A failed connect offers a retry, which logs in as guest; the id the server gives is kept.</summary>
 	[Fact]
 	public void AFailedConnectIsRetriedAndTheGivenIdIsKept()
 	{
@@ -77,7 +77,7 @@ public class StartupLoginTests
 		Assert.False(Shown("DialogServerError"));
 	}
 
-	/// <summary>Section 3: login error codes 4, 6, 7 and 8 each show their message, which OK closes.</summary>
+	/// <summary>Login error codes 4, 6, 7 and 8 each show their message, which OK closes.</summary>
 	[Theory]
 	[InlineData(4, "user_banned")]
 	[InlineData(6, "already_logged_in")]
@@ -95,7 +95,7 @@ public class StartupLoginTests
 		Assert.False(Shown("DialogMessage2"));
 	}
 
-	/// <summary>Section 3: with no internet no connect is tried; the no-internet dialog shows and OK closes it.</summary>
+	/// <summary>With no internet no connect is tried; the no-internet dialog shows and OK closes it.</summary>
 	[Fact]
 	public void WithoutInternetTheNoInternetDialogShows()
 	{
@@ -116,7 +116,7 @@ public class StartupLoginTests
 		}
 	}
 
-	/// <summary>Job 3: a Facebook login bound to another account switches to it; logout goes back to my own id.</summary>
+	/// <summary>A Facebook login bound to another account switches to it; logout goes back to my own id.</summary>
 	[Fact]
 	public void FacebookLoginSwitchesToTheBoundAccountAndLogoutSwitchesBack()
 	{
@@ -150,7 +150,7 @@ public class StartupLoginTests
 	}
 
 	/// <summary>
-	/// Job 3: a bind the web API does not answer shows the login error and logs out of Facebook,
+	/// A bind the web API does not answer shows the login error and logs out of Facebook,
 	/// without reconnecting. Fails now (NullReferenceException in FacebookController.LoginCallback)
 	/// until the Facebook stand-in answers FB.API on the next frame, as the SDK does.
 	/// </summary>
@@ -179,7 +179,7 @@ public class StartupLoginTests
 		}
 	}
 
-	/// <summary>Job 4: a player with 3 games and no name is asked for one; Done saves it, then the daily reminder runs.</summary>
+	/// <summary>A player with 3 games and no name is asked for one; Done saves it, then the daily reminder runs.</summary>
 	[Fact]
 	public void APlayerWithoutANameSavesTheOneTyped()
 	{
@@ -202,7 +202,7 @@ public class StartupLoginTests
 		}
 	}
 
-	/// <summary>Section 3: bad names are refused before asking the server; a name in use is refused by it.</summary>
+	/// <summary>Bad names are refused before asking the server; a name in use is refused by it.</summary>
 	[Fact]
 	public void BadOrUsedNamesAreRefused()
 	{
@@ -227,7 +227,7 @@ public class StartupLoginTests
 		}
 	}
 
-	/// <summary>Job 5: each main-menu button opens its page under the top bar, whose back button returns to the menu.</summary>
+	/// <summary>Each main-menu button opens its page under the top bar, whose back button returns to the menu.</summary>
 	[Fact]
 	public void MainMenuButtonsOpenTheirPagesAndBackReturns()
 	{
@@ -254,7 +254,7 @@ public class StartupLoginTests
 		Assert.NotNull(TestHost.LastSent("ctz"));
 	}
 
-	/// <summary>Job 6: get_info.php's news shows once, a newer version is offered, and Yes opens the store.</summary>
+	/// <summary>get_info.php's news shows once, a newer version is offered, and Yes opens the store.</summary>
 	[Fact]
 	public void NewsAndANewerVersionAreShownAtStart()
 	{
@@ -314,7 +314,7 @@ public class StartupLoginTests
 		}
 	}
 
-	/// <summary>Section 3 (job 6): below "vfu" the update is forced: there is no No, and leaving quits the app.</summary>
+	/// <summary>Below "vfu" the update is forced: there is no No, and leaving quits the app.</summary>
 	[Fact]
 	public void AForcedUpdateQuitsWhenRefused()
 	{
@@ -330,7 +330,7 @@ public class StartupLoginTests
 	}
 
 	/// <summary>
-	/// Job 36: the back key on the main menu opens the exit dialog once; No closes it, Yes quits.
+	/// The back key on the main menu opens the exit dialog once; No closes it, Yes quits.
 	/// Fails now: the engine stand-in has no key press (Input.GetKeyUp is always false, no host "key"
 	/// command), and the MainMenu builder leaves the inner room lists open, so Escape means "back".
 	/// </summary>
