@@ -115,8 +115,7 @@ public class ShopCoinsTests
 			TestHost.Wait(1);
 			TestHost.Click("DialogEndedOnline", "BtnCloseClicked");
 
-			// 140 coins left: the packs of the leisure room (b1, b3) are offered with their bonus
-			// (fails until host/GameScene.cs gives DialogBankruptPackPromotion its two pack rows).
+			// 140 coins left: the packs of the leisure room (b1, b3) are offered with their bonus.
 			Assert.Equal("shop_give 2,000 coin", TestHost.Label("DialogBankruptPackPromotion/b1/lblBankruptBonusCoins"));
 			TestHost.Click("DialogBankruptPackPromotion/b1", "OnClick");
 			Assert.True(Shown("GUIShop"));
@@ -144,8 +143,7 @@ public class ShopCoinsTests
 		Assert.Equal("+1000", TestHost.Label("CoinEffectController/lblCoins"));
 		Assert.Equal(1, PrefsUtil.GetInt("bkt"));
 
-		// Now over 200 coins: relief is refused, then the video still pays (fails until
-		// DialogFreeCoins.BtnBankruptClickedCoroutine clears isSubmitting on a refusal).
+		// Now over 200 coins: relief is refused, then the video still pays.
 		TestHost.Click("DialogFreeCoins", "BtnBankruptClicked");
 		Assert.Contains("fc_bankrupt_too_many_coins", NativeDialogs.Instance.Pending);
 		TestHost.Answer("ok");
@@ -274,8 +272,7 @@ public class ShopCoinsTests
 	[Fact]
 	public void MissionChecks()
 	{
-		// Two missions only (fails until GUIMission.BuildDailyMissions skips the empty slots): mission 0
-		// all claimed, mission 1 with a reward waiting.
+		// Two missions only: mission 0 all claimed, mission 1 with a reward waiting.
 		LogIn(5000, "\"dm\": \"3,5#5,10-2#3\", \"dmd\": \"8,2#2,0\"");
 		TestHost.Click("GUIMainMenu", "BtnMissionClicked");
 		Assert.Empty(Engine.Errors);

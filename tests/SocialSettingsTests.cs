@@ -141,8 +141,7 @@ public class SocialSettingsTests
 	}
 
 	/// <summary>
-	/// My code from my id, the progress, and a friend's code entered for the reward. Fails now
-	/// (NullReferenceException in GUIReferral.RefreshDisplay): the host's indicator row holds no slots.
+	/// My code from my id, the progress, and a friend's code entered for the reward.
 	/// </summary>
 	[Fact]
 	public void ReferralShowsMyCodeAndRewardsAFriendsCode()

@@ -151,8 +151,7 @@ public class StartupLoginTests
 
 	/// <summary>
 	/// A bind the web API does not answer shows the login error and logs out of Facebook,
-	/// without reconnecting. Fails now (NullReferenceException in FacebookController.LoginCallback)
-	/// until the Facebook stand-in answers FB.API on the next frame, as the SDK does.
+	/// without reconnecting.
 	/// </summary>
 	[Fact]
 	public void AFailedBindShowsTheErrorAndLogsOut()
@@ -331,8 +330,6 @@ public class StartupLoginTests
 
 	/// <summary>
 	/// The back key on the main menu opens the exit dialog once; No closes it, Yes quits.
-	/// Fails now: the engine stand-in has no key press (Input.GetKeyUp is always false, no host "key"
-	/// command), and the MainMenu builder leaves the inner room lists open, so Escape means "back".
 	/// </summary>
 	[Fact]
 	public void BackKeyOpensTheExitDialogWhoseYesQuits()
