@@ -214,9 +214,9 @@ public class AIController : MonoBehaviour
             gameController.OppCurrentChess = gameController.OppLastChess;
             aiSameStepToMoveRemain = 5;
         }
-        for (int x = 0; x < 4; x++)
+        for (int x = 0; x < GameController.ROWS; x++)
         {
-            for (int y = 0; y < 8; y++)
+            for (int y = 0; y < GameController.COLUMNS; y++)
             {
                 Chess chess = grids[x, y].chess;
                 // Only revealed pieces of this side generate moves, one step in each of the four
@@ -361,13 +361,13 @@ public class AIController : MonoBehaviour
         // scaled by them.
         updateFlipProbability();
 
-        redChessFlipScore = new int[4][];
-        blackChessFlipScore = new int[4][];
-        for (int x = 0; x < 4; x++)
+        redChessFlipScore = new int[GameController.ROWS][];
+        blackChessFlipScore = new int[GameController.ROWS][];
+        for (int x = 0; x < GameController.ROWS; x++)
         {
-            redChessFlipScore[x] = new int[8];
-            blackChessFlipScore[x] = new int[8];
-            for (int y = 0; y < 8; y++)
+            redChessFlipScore[x] = new int[GameController.COLUMNS];
+            blackChessFlipScore[x] = new int[GameController.COLUMNS];
+            for (int y = 0; y < GameController.COLUMNS; y++)
             {
                 redChessFlipScore[x][y] = 0;
                 blackChessFlipScore[x][y] = 0;
@@ -384,9 +384,9 @@ public class AIController : MonoBehaviour
         }
         
         Debug.Log("---------------------------- updateFlipMark --------------------------------");
-        for (int x = 0; x < 4; x++)
+        for (int x = 0; x < GameController.ROWS; x++)
         {
-            for (int y = 0; y < 8; y++)
+            for (int y = 0; y < GameController.COLUMNS; y++)
             {
                 // Neighbours indexed by direction: 0 down (y+1), 1 right (x+1), 2 up (y-1), 3 left
                 // (x-1). Entries off the board or on empty squares stay null.
@@ -439,9 +439,9 @@ public class AIController : MonoBehaviour
         Debug.Log("---------------------------- updateCannonFlipScore --------------------------------");
         // This runs as a second pass, so that case 1 in updateCannonFlipScore can set a square to
         // 0 after the first pass has finished all its additions.
-        for (int x = 0; x < 4; x++)
+        for (int x = 0; x < GameController.ROWS; x++)
         {
-            for (int y = 0; y < 8; y++)
+            for (int y = 0; y < GameController.COLUMNS; y++)
             {
                 if (gameController.Grids[x, y].chess != null)
                 {
@@ -498,9 +498,9 @@ public class AIController : MonoBehaviour
             }
             unflipedChessCount--;
         }
-        for (int x = 0; x < 4; x++)
+        for (int x = 0; x < GameController.ROWS; x++)
         {
-            for (int y = 0; y < 8; y++)
+            for (int y = 0; y < GameController.COLUMNS; y++)
             {
                 if (gameController.Grids[x, y].chess != null && gameController.Grids[x, y].chess.IsFlipped)
                 {
@@ -677,9 +677,9 @@ public class AIController : MonoBehaviour
             return false;
         }
         int val = 0;
-        for (int x = 0; x < 4; x++)
+        for (int x = 0; x < GameController.ROWS; x++)
         {
-            for (int y = 0; y < 8; y++)
+            for (int y = 0; y < GameController.COLUMNS; y++)
             {
                 if (gameController.Grids[x, y].chess != null 
                     && gameController.Grids[x, y].chess.IsFlipped
@@ -793,9 +793,9 @@ public class AIController : MonoBehaviour
         // Look for positions in line with this chess that have exactly one chess in between,
         // so that a cannon there could eat this chess.
 
-        for (int m = 0; m < 4; m++)
+        for (int m = 0; m < GameController.ROWS; m++)
         {
-            for (int n = 0; n < 8; n++)
+            for (int n = 0; n < GameController.COLUMNS; n++)
             {
                 int counter = 0;
                 // Squares that are adjacent or the same square leave counter at 0 and are never
@@ -973,10 +973,10 @@ public class AIController : MonoBehaviour
         }
         else
         {
-            grids = new Grid[4, 8];
-            for (int x = 0; x < 4; x++)
+            grids = new Grid[GameController.ROWS, GameController.COLUMNS];
+            for (int x = 0; x < GameController.ROWS; x++)
             {
-                for (int y = 0; y < 8; y++)
+                for (int y = 0; y < GameController.COLUMNS; y++)
                 {
                     Grid grid = new Grid();
                     if (x == data.chess.GetX() && y == data.chess.GetY())
@@ -1001,9 +1001,9 @@ public class AIController : MonoBehaviour
  
         int redScore = 0;
         int blackScore = 0;
-        for (int x = 0; x < 4; x++)
+        for (int x = 0; x < GameController.ROWS; x++)
         {
-            for (int y = 0; y < 8; y++)
+            for (int y = 0; y < GameController.COLUMNS; y++)
             {
                 Chess chess = grids[x, y].chess;
                 if (chess != null && chess.IsFlipped)
@@ -1116,57 +1116,57 @@ public class AIController : MonoBehaviour
 
         //Cannon threaten
         int gridX = curX; int gridY = curY;
-        for (int eatenGridX = 0; eatenGridX < 4; eatenGridX++)
+        for (int cannonGridX = 0; cannonGridX < GameController.ROWS; cannonGridX++)
         {
-            for (int eatenGridY = 0; eatenGridY < 8; eatenGridY++)
+            for (int cannonGridY = 0; cannonGridY < GameController.COLUMNS; cannonGridY++)
             {
                 int counter = 0;
                 // This assumes grids[gridX,gridY] is occupied. The caller only passes squares
                 // holding a revealed piece.
-                if (grids[eatenGridX, eatenGridY].chess != null
-                    && grids[eatenGridX, eatenGridY].chess.Type == ChessType.Cannon
-                    && grids[eatenGridX, eatenGridY].chess.IsFlipped && grids[eatenGridX, eatenGridY].chess.Owner.isRed != grids[gridX, gridY].chess.Owner.isRed)
+                if (grids[cannonGridX, cannonGridY].chess != null
+                    && grids[cannonGridX, cannonGridY].chess.Type == ChessType.Cannon
+                    && grids[cannonGridX, cannonGridY].chess.IsFlipped && grids[cannonGridX, cannonGridY].chess.Owner.isRed != grids[gridX, gridY].chess.Owner.isRed)
                 {
-                    if (gridX == eatenGridX)
+                    if (gridX == cannonGridX)
                     {
-                        if (gridY - eatenGridY >= 2)
+                        if (gridY - cannonGridY >= 2)
                         {
-                            for (int i = eatenGridY + 1; i < gridY; i++)
+                            for (int i = cannonGridY + 1; i < gridY; i++)
                             {
-                                if (grids[eatenGridX, i].chess != null)
+                                if (grids[cannonGridX, i].chess != null)
                                 {
                                     counter += 1;
                                 }
                             }
                         }
-                        else if (gridY - eatenGridY <= -2)
+                        else if (gridY - cannonGridY <= -2)
                         {
-                            for (int i = gridY + 1; i < eatenGridY; i++)
+                            for (int i = gridY + 1; i < cannonGridY; i++)
                             {
-                                if (grids[eatenGridX, i].chess != null)
+                                if (grids[cannonGridX, i].chess != null)
                                 {
                                     counter += 1;
                                 }
                             }
                         }
                     }
-                    else if (gridY == eatenGridY)
+                    else if (gridY == cannonGridY)
                     {
-                        if (gridX - eatenGridX >= 2)
+                        if (gridX - cannonGridX >= 2)
                         {
-                            for (int i = eatenGridX + 1; i < gridX; i++)
+                            for (int i = cannonGridX + 1; i < gridX; i++)
                             {
-                                if (grids[i, eatenGridY].chess != null)
+                                if (grids[i, cannonGridY].chess != null)
                                 {
                                     counter += 1;
                                 }
                             }
                         }
-                        else if (gridX - eatenGridX <= -2)
+                        else if (gridX - cannonGridX <= -2)
                         {
-                            for (int i = gridX + 1; i < eatenGridX; i++)
+                            for (int i = gridX + 1; i < cannonGridX; i++)
                             {
-                                if (grids[i, eatenGridY].chess != null)
+                                if (grids[i, cannonGridY].chess != null)
                                 {
                                     counter += 1;
                                 }
@@ -1195,9 +1195,9 @@ public class AIController : MonoBehaviour
         }
 
         //Target chess can eat other chess
-        for (int x = 0; x < 4; x++)
+        for (int x = 0; x < GameController.ROWS; x++)
         {
-            for (int y = 0; y < 8; y++)
+            for (int y = 0; y < GameController.COLUMNS; y++)
             {
                 Chess chess_p1 = grids[x, y].chess;
                 if (chess_p1 != null && chess_p1.IsFlipped 
@@ -1233,19 +1233,19 @@ public class AIController : MonoBehaviour
         switch (type)
         {
             case ChessType.Soldier:
-                return 200;
+                return (int)ChessScore.Soldier;
             case ChessType.Cannon:
-                return 420;
+                return (int)ChessScore.Cannon;
             case ChessType.Horse:
-                return 380;
+                return (int)ChessScore.Horse;
             case ChessType.Car:
-                return 761;
+                return (int)ChessScore.Car;
             case ChessType.Elephant:
-                return 1523;
+                return (int)ChessScore.Elephant;
             case ChessType.General:
-                return 3047;
+                return (int)ChessScore.General;
             case ChessType.King:
-                return 6095;
+                return (int)ChessScore.King;
         } 
         return 0;
     }
@@ -1399,9 +1399,9 @@ public class AIController : MonoBehaviour
     public bool hasFlipChess()
     {
         Grid[,] grids = gameController.Grids;
-        for (int x = 0; x < 4; x++)
+        for (int x = 0; x < GameController.ROWS; x++)
         {
-            for (int y = 0; y < 8; y++)
+            for (int y = 0; y < GameController.COLUMNS; y++)
             {
                 if (grids[x,y].chess != null && !grids[x,y].chess.IsFlipped)
                 {

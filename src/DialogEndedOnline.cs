@@ -116,9 +116,9 @@ public class DialogEndedOnline : MonoBehaviour
         }
         else
         {
-            //if unreported win count is less than 1, no report needed
-            int unreportedWinCount = PrefsUtil.GetInt("rcl", 10, false);
-            if (unreportedWinCount < 1)
+            //with no reports left, the report button is disabled
+            int reportCountLeft = PrefsUtil.GetInt("rcl", GameSFSController.REPORT_COUNT_PER_WINDOW, false);
+            if (reportCountLeft < 1)
             {
                 PlayerReported();
             }

@@ -37,8 +37,8 @@ public class GameSFSController : MonoBehaviour
 	private const int DRAW_REQUEST_TIMES_PER_GAME = 3;
 	private const int ROOMS_PLAYED_LIST_MAX = 10;
 	private const int OPPONENT_NAME_LIST_MAX = 10;
-	private const int REPORT_WINDOW_DAYS = 7;
-	private const int REPORT_COUNT_PER_WINDOW = 10;
+	public const int REPORT_WINDOW_DAYS = 7;
+	public const int REPORT_COUNT_PER_WINDOW = 10;
 	/// <summary>Seconds the player to move has for a turn online.</summary>
 	public const float TURN_SECONDS = 30f;
 	/// <summary>The last seconds of my turn, when the countdown sound plays.</summary>
@@ -476,7 +476,7 @@ public class GameSFSController : MonoBehaviour
 		string[] cells = new string[32];
 		for (int k = 0; k < 32; k++)
 		{
-			Chess chess = gameController.GetGrid(k / 8, k % 8).chess;
+			Chess chess = gameController.GetGrid(k / GameController.COLUMNS, k % GameController.COLUMNS).chess;
 			cells[k] = chess != null ? chess.GetStringForSave() : "-";
 		}
 		RejoinDataUtil.SaveValue(RejoinDataUtil.LastBoardData, string.Join(",", cells), true);
@@ -1011,7 +1011,7 @@ public class GameSFSController : MonoBehaviour
 				{
 					int x = chess.GetX() + around[i, 0];
 					int y = chess.GetY() + around[i, 1];
-					if (x > -1 && x < 4 && y > -1 && y < 8)
+					if (x > -1 && x < GameController.ROWS && y > -1 && y < GameController.COLUMNS)
 					{
 						Chess next = gameController.GetGrid(x, y).chess;
 						if (next != null && next.Type == ChessType.Soldier && next.Owner != me)

@@ -208,9 +208,9 @@ public class HistoryController : MonoBehaviour
             // The snapshot starts with its index, so field 0 of the split is skipped and cells
             // occupy fields 1 to 32.
             tmpStr += historyString.Count + "|";
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < GameController.ROWS; i++)
             {
-                for (int j = 0; j < 8; j++)
+                for (int j = 0; j < GameController.COLUMNS; j++)
                 {
                     tmpStr += i;
                     tmpStr += j;
@@ -258,9 +258,9 @@ public class HistoryController : MonoBehaviour
         else
         {
             tmpStr += historyString.Count + "|";
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < GameController.ROWS; i++)
             {
-                for (int j = 0; j < 8; j++)
+                for (int j = 0; j < GameController.COLUMNS; j++)
                 {
                     tmpStr += i;
                     tmpStr += j;

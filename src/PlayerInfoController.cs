@@ -744,7 +744,7 @@ public class PlayerInfoController : MonoBehaviour
 		// "rcl" counts the reports left and defaults to 10. With none left the message shows the
 		// days until the 7-day window resets. For example, 2.6 days since the last report floors
 		// to 2, giving 5.
-		int challengeNum = PrefsUtil.GetInt("rcl", 10, false);
+		int challengeNum = PrefsUtil.GetInt("rcl", GameSFSController.REPORT_COUNT_PER_WINDOW, false);
 		if(challengeNum > 0)
 		{
 			if (!dialogReport.gameObject.activeInHierarchy)
@@ -757,7 +757,7 @@ public class PlayerInfoController : MonoBehaviour
 			string message = Localization.Get("report_no_chance");
 			double differenceDaysFromLastReport = gameSFSController.GetDaysDifferenceFromLastReportDate();
 
-			message = message.Replace("%", (7 - Mathf.FloorToInt((float)differenceDaysFromLastReport)).ToString());
+			message = message.Replace("%", (GameSFSController.REPORT_WINDOW_DAYS - Mathf.FloorToInt((float)differenceDaysFromLastReport)).ToString());
 			string[] buttons = {Localization.Get("ok")};
 			// The Action argument closes the dialog whichever button is pressed.
 			gameSFSController.dialogMessage2.ShowDialog(Localization.Get("alert_title"), message, buttons, (string button) =>

@@ -103,9 +103,9 @@ public class ReportUtil
             Chess chess;
             // Assumes a 4x8 board. Empty squares are skipped, so positions are not kept, only the
             // order of pieces.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < GameController.ROWS; i++)
             {
-                for (int j = 0; j < 8; j++)
+                for (int j = 0; j < GameController.COLUMNS; j++)
                 {
                     if (grids[i, j].chess != null)
                     {
@@ -186,9 +186,9 @@ public class ReportUtil
 
                 Grid grid;
                 Chess chess;
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < GameController.ROWS; i++)
                 {
-                    for (int j = 0; j < 8; j++)
+                    for (int j = 0; j < GameController.COLUMNS; j++)
                     {
                         grid = grids[i, j];
                         chess = grid.chess;
@@ -530,7 +530,7 @@ public class ReportUtil
     /// </summary>
     public void UpdateReportedPlayerData()
     {
-        int reportedPlayerCountLeft = PrefsUtil.GetInt(PrefsUtil.ReportPlayerCountLeft, 10);
+        int reportedPlayerCountLeft = PrefsUtil.GetInt(PrefsUtil.ReportPlayerCountLeft, GameSFSController.REPORT_COUNT_PER_WINDOW);
         reportedPlayerCountLeft--;
         if (reportedPlayerCountLeft < 0)
         {

@@ -115,10 +115,10 @@ public class GameControllerTests
 		Chess[] cells = new Chess[32];
 		foreach ((int index, int x, int y) in pieces)
 		{
-			cells[x * 8 + y] = all.First(c => c.OriginalIndex == index);
+			cells[x * GameController.COLUMNS + y] = all.First(c => c.OriginalIndex == index);
 		}
 		gc.FillGrids(cells);
-		return pieces.Select(p => cells[p.x * 8 + p.y]).ToArray();
+		return pieces.Select(p => cells[p.x * GameController.COLUMNS + p.y]).ToArray();
 	}
 
 	[Fact]

@@ -9,9 +9,9 @@ public class RuleTests
 {
 	static Grid[,] EmptyBoard()
 	{
-		Grid[,] grids = new Grid[4, 8];
-		for (int x = 0; x < 4; x++)
-			for (int y = 0; y < 8; y++)
+		Grid[,] grids = new Grid[GameController.ROWS, GameController.COLUMNS];
+		for (int x = 0; x < GameController.ROWS; x++)
+			for (int y = 0; y < GameController.COLUMNS; y++)
 				grids[x, y] = new Grid { x = x, y = y };
 		return grids;
 	}
