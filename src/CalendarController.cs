@@ -57,11 +57,11 @@ public class CalendarController : MonoBehaviour {
 		lblMonth.text = Localization.Get( "month_" + month );
 	}
 
-	private Vector3 getLocalPositionByWeek(string week, int _column) {
+	private Vector3 getLocalPositionByWeek(string week, int _row) {
 		float dayLocalY = 0f;
 
 		// Row r sits at startY - r*cellHeight. Row 2 with a height of 40 gives startY-80.
-		dayLocalY = startY - (_column * cellHeight);
+		dayLocalY = startY - (_row * cellHeight);
 
 		switch(week) {
 		case "Sunday": 

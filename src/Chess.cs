@@ -192,14 +192,14 @@ public class Chess : MonoBehaviour {
 	/// column with exactly one piece between.
 	/// </summary>
 	public bool CanEat(Chess chessToEat, Grid[,] grids) {
-		bool cantEat = false;
+		bool canEat = false;
 		int x = grid.x;
 		int y = grid.y;
 		int moveToX = chessToEat.GetX();
 		int moveToY = chessToEat.GetY();
 		if (type != ChessType.Cannon) {
 			if (CanMoveTo(moveToX, moveToY)) {
-				cantEat = true;
+				canEat = true;
 			}
 		} else {
 			int chessCountInWay = 0;
@@ -236,10 +236,10 @@ public class Chess : MonoBehaviour {
 			}
 			// Zero or two or more pieces in the way both block the cannon.
 			if (chessCountInWay == 1) {
-				cantEat = true;
+				canEat = true;
 			}
 		}
-		if (cantEat) {	
+		if (canEat) {	
 			return IsEatableType(chessToEat.Type);
 		} else {
 			return false;

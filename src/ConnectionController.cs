@@ -1830,9 +1830,9 @@ public class ConnectionController : MonoBehaviour
                 }
 
                 int myPhotoID = gameUtil.GetPhotoIDInt(me.PhotoId);
-                BuddyVariable myBuddyVar1 = smartFox.BuddyManager.GetMyVariable(ServerConstants.BUDDYVAR_PHOTO_ID);
-                if (myBuddyVar1 != null && !myBuddyVar1.IsNull()) {
-                    if (myBuddyVar1.GetIntValue() != myPhotoID) {
+                BuddyVariable myPhotoIdVar = smartFox.BuddyManager.GetMyVariable(ServerConstants.BUDDYVAR_PHOTO_ID);
+                if (myPhotoIdVar != null && !myPhotoIdVar.IsNull()) {
+                    if (myPhotoIdVar.GetIntValue() != myPhotoID) {
                         buddyVars.Add(new SFSBuddyVariable(ServerConstants.BUDDYVAR_PHOTO_ID, myPhotoID));
                     }
                 } else if (myPhotoID > 0) {
@@ -1840,11 +1840,11 @@ public class ConnectionController : MonoBehaviour
                 }
 
                 long myCoin = gameUtil.GetCoinsFromSave ();
-                BuddyVariable myBuddyVar2 = smartFox.BuddyManager.GetMyVariable(ServerConstants.BUDDYVAR_COINS);
-                if (myBuddyVar2 != null && !myBuddyVar2.IsNull()) {
+                BuddyVariable myCoinsVar = smartFox.BuddyManager.GetMyVariable(ServerConstants.BUDDYVAR_COINS);
+                if (myCoinsVar != null && !myCoinsVar.IsNull()) {
                     // Coins are stored as a string variable, and comparisons use the same text
                     // form.
-                    if (myBuddyVar2.GetStringValue() != myCoin + string.Empty) {
+                    if (myCoinsVar.GetStringValue() != myCoin + string.Empty) {
                         buddyVars.Add(new SFSBuddyVariable(ServerConstants.BUDDYVAR_COINS, myCoin + string.Empty));
                     }
                 } else {

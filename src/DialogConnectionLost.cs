@@ -66,16 +66,16 @@ public class DialogConnectionLost : DialogBase {
 
 	private void SaveDisconnectionInfo() {
 		if(gameSFSController != null) {
-			// Disconnection info is saved only when both this player's id and the opponent's id
+			// Disconnection info is saved only when both the last room's name and the opponent's id
 			// are known.
-			string myPlayerID = PrefsUtil.GetString("lrn", string.Empty);
+			string roomName = PrefsUtil.GetString("lrn", string.Empty);
 			
-			if(!string.IsNullOrEmpty(myPlayerID)
+			if(!string.IsNullOrEmpty(roomName)
 			   && gameSFSController.gameController != null) {
 				string otherPlayerID = gameSFSController.GetOpponentPlayerID();
 
 				if(!string.IsNullOrEmpty(otherPlayerID)) {
-					gameUtil.SetDisconnectionInfo(myPlayerID, otherPlayerID);
+					gameUtil.SetDisconnectionInfo(roomName, otherPlayerID);
 				}
 			}
 		}

@@ -1151,18 +1151,18 @@ public class DialogEndedOnline : MonoBehaviour
     /// </summary>
     void CheckBadChessesArrangment()
     {
-        bool kingDoubleTap = RejoinDataUtil.GetBool("kdt", false, false);
-        if (kingDoubleTap)
+        bool myKingDeadIn10Steps = RejoinDataUtil.GetBool("kdt", false, false);
+        if (myKingDeadIn10Steps)
         {
             NeedAdjustBoard();
         }
         else
         {
-            bool kingDoubleSameFrames = RejoinDataUtil.GetBool("k2s", false, false);
-            if (kingDoubleSameFrames)
+            bool myKingSurroundBy2Soldiers = RejoinDataUtil.GetBool("k2s", false, false);
+            if (myKingSurroundBy2Soldiers)
             {
-                bool eatOneKing = RejoinDataUtil.GetBool("kfn", false, false);
-                if (eatOneKing)//had eaten a king
+                bool myKingKilledAfterFlipOrNeverFlip = RejoinDataUtil.GetBool("kfn", false, false);
+                if (myKingKilledAfterFlipOrNeverFlip)
                 {
                     NeedAdjustBoard();
                 }
@@ -1174,7 +1174,7 @@ public class DialogEndedOnline : MonoBehaviour
                         {
                             if ((chess.Type == ChessType.King) && !chess.IsFlipped)
                             {
-                                eatOneKing = true;
+                                myKingKilledAfterFlipOrNeverFlip = true;
                                 NeedAdjustBoard();
                                 break;
                             }

@@ -34,16 +34,16 @@ public class FriendUtil {
 	public void SendAddFriendRequest(SmartFox smartFox, GameUtil gameUtil, long friendID, string friendName, int friendPhotoIDInt,short currentFriendCount){
 		// Sends nothing unless connected and logged in; the caller gets no result in that case.
 		if (smartFox != null && smartFox.IsConnected && gameUtil.isLoggedIn) {
-			ISFSObject loginParams = new SFSObject();
-			loginParams.PutLong ("fi", friendID);//receiverId
-			loginParams.PutUtfString ("fn", friendName);//receiverName
-			loginParams.PutInt ("fp", friendPhotoIDInt);//fpdi
+			ISFSObject requestParams = new SFSObject();
+			requestParams.PutLong ("fi", friendID);//receiverId
+			requestParams.PutUtfString ("fn", friendName);//receiverName
+			requestParams.PutInt ("fp", friendPhotoIDInt);//fpdi
 			// The sender's current friend count goes with the request.
-			loginParams.PutShort ("mf", currentFriendCount);
-			loginParams.PutUtfString ("mn", gameUtil.me.NickName);//senderName
-			loginParams.PutInt ("mp", gameUtil.GetPhotoIDInt (gameUtil.me.PhotoId));//senderPhotoId
+			requestParams.PutShort ("mf", currentFriendCount);
+			requestParams.PutUtfString ("mn", gameUtil.me.NickName);//senderName
+			requestParams.PutInt ("mp", gameUtil.GetPhotoIDInt (gameUtil.me.PhotoId));//senderPhotoId
 
-			smartFox.Send (new ExtensionRequest ("fd.sfi", loginParams));
+			smartFox.Send (new ExtensionRequest ("fd.sfi", requestParams));
 		}
 	}
 

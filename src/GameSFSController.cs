@@ -932,10 +932,10 @@ public class GameSFSController : MonoBehaviour
 
 	#region Players
 	/// <summary>
-	/// Refreshes the player panel from GameController.Players; data holds the records by id and n
-	/// a player to mark as moving (-1: none).
+	/// Refreshes the player panel from GameController.Players; data holds the records by id and
+	/// currentPlayerIndex a player to mark as moving (-1: none).
 	/// </summary>
-	public void RefreshPlayers(ISFSObject data, int n)
+	public void RefreshPlayers(ISFSObject data, int currentPlayerIndex)
 	{
 		PlayerInfoController playerInfoController = PlayerInfo();
 		playerInfoController.UpdatePlayerInfoDisplay(gameController.Players);
@@ -943,9 +943,9 @@ public class GameSFSController : MonoBehaviour
 		{
 			playerInfoController.SetPlayersRecords(gameController.Players, data);
 		}
-		if (n > -1)
+		if (currentPlayerIndex > -1)
 		{
-			playerInfoController.RefreshPlayerIndicator(gameUtil.isOnline, false, n);
+			playerInfoController.RefreshPlayerIndicator(gameUtil.isOnline, false, currentPlayerIndex);
 		}
 	}
 

@@ -305,10 +305,10 @@ public class GameUtil
 
     public FacebookController GetFacebookController()
     {
-        GameObject goMainController = GameObject.Find("FacebookController");
-        if (goMainController != null)
+        GameObject goFacebookController = GameObject.Find("FacebookController");
+        if (goFacebookController != null)
         {
-            return goMainController.GetComponent<FacebookController>();
+            return goFacebookController.GetComponent<FacebookController>();
         }
 
         return null;
@@ -799,10 +799,10 @@ public class GameUtil
         if (zonesStrArr != null && zonesStrArr.Length > 0)
         {
             availableRoomGroups = new List<RoomGroup>();
-            bool hasDisplayNameTC = IsSimpliedChinese();
+            bool isSimplifiedChinese = IsSimpliedChinese();
             for (int i = 0; i < zonesStrArr.Length; i++)
             {
-                RoomGroup zone = new RoomGroup(zonesStrArr[i], hasDisplayNameTC);
+                RoomGroup zone = new RoomGroup(zonesStrArr[i], isSimplifiedChinese);
                 availableRoomGroups.Add(zone);
             }
         }

@@ -667,49 +667,49 @@ public class HistoryController : MonoBehaviour
         {
             return null;
         }
-        Player tmpPlayer = null, tmpPlayer2 = null;
+        Player redPlayer = null, blackPlayer = null;
         // Codes 1-7 always belong to the red player and 8-14 to the black one, whichever index
         // they have.
         if (gameController.Players[0].isRed)
         {
-            tmpPlayer = gameController.Players[0];
-            tmpPlayer2 = gameController.Players[1];
+            redPlayer = gameController.Players[0];
+            blackPlayer = gameController.Players[1];
         }
         else
         {
-            tmpPlayer = gameController.Players[1];
-            tmpPlayer2 = gameController.Players[0];
+            redPlayer = gameController.Players[1];
+            blackPlayer = gameController.Players[0];
         }
 
-        GameObject tmpChessPrefab = Instantiate(gameController.chessPrefab) as GameObject;
-        if (tmpChessPrefab != null)
+        GameObject chessObject = Instantiate(gameController.chessPrefab) as GameObject;
+        if (chessObject != null)
         {
-            tmpChessPrefab.transform.parent = gameController.boardParent;
-            Chess tmpChess = tmpChessPrefab.GetComponent<Chess>();
+            chessObject.transform.parent = gameController.boardParent;
+            Chess tmpChess = chessObject.GetComponent<Chess>();
             if (tmpChess != null)
             {
                 switch (chessId)
                 {
-                    case 1: tmpChess.Init(ChessType.Soldier, tmpPlayer); return tmpChess;
-                    case 8: tmpChess.Init(ChessType.Soldier, tmpPlayer2); return tmpChess;
+                    case 1: tmpChess.Init(ChessType.Soldier, redPlayer); return tmpChess;
+                    case 8: tmpChess.Init(ChessType.Soldier, blackPlayer); return tmpChess;
 
-                    case 2: tmpChess.Init(ChessType.Cannon, tmpPlayer); return tmpChess;
-                    case 9: tmpChess.Init(ChessType.Cannon, tmpPlayer2); return tmpChess;
+                    case 2: tmpChess.Init(ChessType.Cannon, redPlayer); return tmpChess;
+                    case 9: tmpChess.Init(ChessType.Cannon, blackPlayer); return tmpChess;
 
-                    case 3: tmpChess.Init(ChessType.Horse, tmpPlayer); return tmpChess;
-                    case 10: tmpChess.Init(ChessType.Horse, tmpPlayer2); return tmpChess;
+                    case 3: tmpChess.Init(ChessType.Horse, redPlayer); return tmpChess;
+                    case 10: tmpChess.Init(ChessType.Horse, blackPlayer); return tmpChess;
 
-                    case 4: tmpChess.Init(ChessType.Car, tmpPlayer); return tmpChess;
-                    case 11: tmpChess.Init(ChessType.Car, tmpPlayer2); return tmpChess;
+                    case 4: tmpChess.Init(ChessType.Car, redPlayer); return tmpChess;
+                    case 11: tmpChess.Init(ChessType.Car, blackPlayer); return tmpChess;
 
-                    case 5: tmpChess.Init(ChessType.Elephant, tmpPlayer); return tmpChess;
-                    case 12: tmpChess.Init(ChessType.Elephant, tmpPlayer2); return tmpChess;
+                    case 5: tmpChess.Init(ChessType.Elephant, redPlayer); return tmpChess;
+                    case 12: tmpChess.Init(ChessType.Elephant, blackPlayer); return tmpChess;
 
-                    case 6: tmpChess.Init(ChessType.General, tmpPlayer); return tmpChess;
-                    case 13: tmpChess.Init(ChessType.General, tmpPlayer2); return tmpChess;
+                    case 6: tmpChess.Init(ChessType.General, redPlayer); return tmpChess;
+                    case 13: tmpChess.Init(ChessType.General, blackPlayer); return tmpChess;
 
-                    case 7: tmpChess.Init(ChessType.King, tmpPlayer); return tmpChess;
-                    case 14: tmpChess.Init(ChessType.King, tmpPlayer2); return tmpChess;
+                    case 7: tmpChess.Init(ChessType.King, redPlayer); return tmpChess;
+                    case 14: tmpChess.Init(ChessType.King, blackPlayer); return tmpChess;
 
                     default: return null;
                 }
@@ -764,27 +764,26 @@ public class HistoryController : MonoBehaviour
 
         string[] tmpStrS = replayList[step].Split('&');
         string[] tmpStrE = tmpStrS[1].Split('%');
-        string tmpStr1 = tmpStrE[0];
-        string[] tmpStr2 = tmpStr1.Split('|');
+        string[] eatenTokens1 = tmpStrE[0].Split('|');
         int _chessId = 0;
 
         // Only the first field is checked for the empty marker; a list ends with "|", so the last
         // split field is empty and skipped by Length - 1.
-        if (tmpStr2[0] == "00")
+        if (eatenTokens1[0] == "00")
         {
             //do nothing
         }
         else
         {
             int k = 0;
-            for (int i = 0; i < tmpStr2.Length - 1; i++)
+            for (int i = 0; i < eatenTokens1.Length - 1; i++)
             {
-                _chessId = int.Parse(tmpStr2[i][0].ToString() + tmpStr2[i][1].ToString());
-                GameObject tmpChessPrefab = Instantiate(gameController.chessEatenPrefab) as GameObject;
-                if (tmpChessPrefab != null)
+                _chessId = int.Parse(eatenTokens1[i][0].ToString() + eatenTokens1[i][1].ToString());
+                GameObject chessObject = Instantiate(gameController.chessEatenPrefab) as GameObject;
+                if (chessObject != null)
                 {
-                    tmpChessPrefab.transform.parent = gameController.chessEatenParent1;
-                    Chess tmpChess = tmpChessPrefab.GetComponent<Chess>();
+                    chessObject.transform.parent = gameController.chessEatenParent1;
+                    Chess tmpChess = chessObject.GetComponent<Chess>();
                     if (tmpChess != null)
                     {
                         EatenChessInitById(tmpChess, _chessId);
@@ -796,23 +795,22 @@ public class HistoryController : MonoBehaviour
             }
         }
 
-        string tmpStr3 = tmpStrE[1];
-        string[] tmpStr4 = tmpStr3.Split('|');
-        if (tmpStr4[0] == "00")
+        string[] eatenTokens2 = tmpStrE[1].Split('|');
+        if (eatenTokens2[0] == "00")
         {
             //do nothing
         }
         else
         {
             int k = 0;
-            for (int i = 0; i < tmpStr4.Length - 1; i++)
+            for (int i = 0; i < eatenTokens2.Length - 1; i++)
             {
-                _chessId = int.Parse(tmpStr4[i][0].ToString() + tmpStr4[i][1].ToString());
-                GameObject tmpChessPrefab = Instantiate(gameController.chessEatenPrefab) as GameObject;
-                if (tmpChessPrefab != null)
+                _chessId = int.Parse(eatenTokens2[i][0].ToString() + eatenTokens2[i][1].ToString());
+                GameObject chessObject = Instantiate(gameController.chessEatenPrefab) as GameObject;
+                if (chessObject != null)
                 {
-                    tmpChessPrefab.transform.parent = gameController.chessEatenParent2;
-                    Chess tmpChess = tmpChessPrefab.GetComponent<Chess>();
+                    chessObject.transform.parent = gameController.chessEatenParent2;
+                    Chess tmpChess = chessObject.GetComponent<Chess>();
                     if (tmpChess != null)
                     {
                         EatenChessInitById(tmpChess, _chessId);
@@ -836,39 +834,39 @@ public class HistoryController : MonoBehaviour
         {
             return;
         }
-        Player tmpPlayer = null, tmpPlayer2 = null;
+        Player redPlayer = null, blackPlayer = null;
         if (gameController.Players[0].isRed)
         {
-            tmpPlayer = gameController.Players[0];
-            tmpPlayer2 = gameController.Players[1];
+            redPlayer = gameController.Players[0];
+            blackPlayer = gameController.Players[1];
         }
         else
         {
-            tmpPlayer = gameController.Players[1];
-            tmpPlayer2 = gameController.Players[0];
+            redPlayer = gameController.Players[1];
+            blackPlayer = gameController.Players[0];
         }
         switch (chessId)
         {
-            case 1: chess.Init(ChessType.Soldier, tmpPlayer); break;
-            case 8: chess.Init(ChessType.Soldier, tmpPlayer2); break;
+            case 1: chess.Init(ChessType.Soldier, redPlayer); break;
+            case 8: chess.Init(ChessType.Soldier, blackPlayer); break;
 
-            case 2: chess.Init(ChessType.Cannon, tmpPlayer); break;
-            case 9: chess.Init(ChessType.Cannon, tmpPlayer2); break;
+            case 2: chess.Init(ChessType.Cannon, redPlayer); break;
+            case 9: chess.Init(ChessType.Cannon, blackPlayer); break;
 
-            case 3: chess.Init(ChessType.Horse, tmpPlayer); break;
-            case 10: chess.Init(ChessType.Horse, tmpPlayer2); break;
+            case 3: chess.Init(ChessType.Horse, redPlayer); break;
+            case 10: chess.Init(ChessType.Horse, blackPlayer); break;
 
-            case 4: chess.Init(ChessType.Car, tmpPlayer); break;
-            case 11: chess.Init(ChessType.Car, tmpPlayer2); break;
+            case 4: chess.Init(ChessType.Car, redPlayer); break;
+            case 11: chess.Init(ChessType.Car, blackPlayer); break;
 
-            case 5: chess.Init(ChessType.Elephant, tmpPlayer); break;
-            case 12: chess.Init(ChessType.Elephant, tmpPlayer2); break;
+            case 5: chess.Init(ChessType.Elephant, redPlayer); break;
+            case 12: chess.Init(ChessType.Elephant, blackPlayer); break;
 
-            case 6: chess.Init(ChessType.General, tmpPlayer); break;
-            case 13: chess.Init(ChessType.General, tmpPlayer2); break;
+            case 6: chess.Init(ChessType.General, redPlayer); break;
+            case 13: chess.Init(ChessType.General, blackPlayer); break;
 
-            case 7: chess.Init(ChessType.King, tmpPlayer); break;
-            case 14: chess.Init(ChessType.King, tmpPlayer2); break;
+            case 7: chess.Init(ChessType.King, redPlayer); break;
+            case 14: chess.Init(ChessType.King, blackPlayer); break;
 
             default: return;
         }

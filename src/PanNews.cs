@@ -30,24 +30,24 @@ public class PanNews : MonoBehaviour {
 	}
 
 	public void OnLinkClicked() {
-		string strPhotoStorePath = lblContent.GetUrlAtPosition(UICamera.lastWorldPosition);
-		if (!string.IsNullOrEmpty(strPhotoStorePath)) {
+		string strUrl = lblContent.GetUrlAtPosition(UICamera.lastWorldPosition);
+		if (!string.IsNullOrEmpty(strUrl)) {
 			// Store links open unchanged; other links get the player's id and escaped nickname,
 			// e.g. "a.php?x=1" becomes "a.php?x=1&id=7&nn=Bob".
-			if ((!strPhotoStorePath.Contains("play.google.com")) && (!strPhotoStorePath.Contains("itunes.apple.com"))) {
+			if ((!strUrl.Contains("play.google.com")) && (!strUrl.Contains("itunes.apple.com"))) {
 				Player me = GameUtil.GetInstance().me;
 				if (me != null) {
-					if (strPhotoStorePath.Contains("?")) {
-						strPhotoStorePath += "&";
+					if (strUrl.Contains("?")) {
+						strUrl += "&";
 					}
 					else {
-						strPhotoStorePath += "?";
+						strUrl += "?";
 					}
-					strPhotoStorePath = strPhotoStorePath + "id=" + me.ID;
-					strPhotoStorePath = strPhotoStorePath + "&nn=" + WWW.EscapeURL(me.NickName);
+					strUrl = strUrl + "id=" + me.ID;
+					strUrl = strUrl + "&nn=" + WWW.EscapeURL(me.NickName);
 				}
 			}
-			Application.OpenURL(strPhotoStorePath);
+			Application.OpenURL(strUrl);
 		}
 	}
 

@@ -472,7 +472,7 @@ public class Player
     /// </summary>
     public int UpdateRankPoint(RoomGroup zone, bool isToAdd)
     {
-        int iBack = rank;
+        int previousRank = rank;
 
         if (isToAdd == false && rankPoint < 380)
         {
@@ -537,9 +537,9 @@ public class Player
             }
         }
 
-        if (iBack != rank)
+        if (previousRank != rank)
         {
-            if (iBack > rank)
+            if (previousRank > rank)
                 return -1;
             else
                 return 1;

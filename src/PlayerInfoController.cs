@@ -474,16 +474,16 @@ public class PlayerInfoController : MonoBehaviour
 
 	public void RefreshPlayerIndicator(bool isOnline, bool hasChosenColor, int currentPlayerIndex)
 	{
-		// The name says "dim", but the value is true when slot 1 holds the player to move. The
-		// callers negate it, so the callees get true exactly when slot 1 should be dimmed.
-		bool isToDimPlayer1 = (!hasSwappedPlayerInfo && currentPlayerIndex == 0) || (hasSwappedPlayerInfo && currentPlayerIndex == 1);
+		// True when slot 1 holds the player to move; the callees get its negation, true exactly
+		// when slot 1 should be dimmed.
+		bool isPlayer1ToMove = (!hasSwappedPlayerInfo && currentPlayerIndex == 0) || (hasSwappedPlayerInfo && currentPlayerIndex == 1);
 		if (hasChosenColor)
 		{
-			UpdatePlayerIndicator(isOnline, !isToDimPlayer1);
+			UpdatePlayerIndicator(isOnline, !isPlayer1ToMove);
 		}
 		else
 		{
-			RefreshPlayerTurnDisplay(isOnline, !isToDimPlayer1);
+			RefreshPlayerTurnDisplay(isOnline, !isPlayer1ToMove);
 		}
 	}
 
