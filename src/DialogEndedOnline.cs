@@ -356,8 +356,7 @@ public class DialogEndedOnline : MonoBehaviour
                 {
                     if (NeedToSaveGameRecords())
                     {
-                        string key = "wno";
-                        PrefsUtil.SaveValue(key, ++(gameUtil.me.winCount));
+                        PrefsUtil.SaveValue("wno", ++(gameUtil.me.winCount));
                     }
 
                     
@@ -387,8 +386,7 @@ public class DialogEndedOnline : MonoBehaviour
                 {
                     if (NeedToSaveGameRecords())
                     {
-                        string key = "lno";
-                        PrefsUtil.SaveValue(key, ++(gameUtil.me.loseCount));
+                        PrefsUtil.SaveValue("lno", ++(gameUtil.me.loseCount));
                     }
                     
                 }
@@ -408,8 +406,7 @@ public class DialogEndedOnline : MonoBehaviour
             {
                 if (NeedToSaveGameRecords())
                 {
-                    string key = "dno";
-                    PrefsUtil.SaveValue(key, ++(gameUtil.me.drawCount));
+                    PrefsUtil.SaveValue("dno", ++(gameUtil.me.drawCount));
                 }
 
             }

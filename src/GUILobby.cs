@@ -512,12 +512,12 @@ public class GUILobby : MonoBehaviour {
 			// The password prefix is "rp" for a replay room and "fd" for a friend room.
 			if (this.opponentToReplay > -1)
 			{
-				this.roomPassword = "rp" + GetRandomPasswordNumber(); ;
+				this.roomPassword = "rp" + GetRandomPasswordNumber();
 			}
 			// FriendInvitor
 			else
 			{
-				this.roomPassword = "fd" + GetRandomPasswordNumber(); ;
+				this.roomPassword = "fd" + GetRandomPasswordNumber();
 			}
 			settings.Password = this.roomPassword;
 

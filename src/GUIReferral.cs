@@ -463,13 +463,13 @@ public class GUIReferral : GUIBase {
 
 
 			StringBuilder sb2 = new StringBuilder();
-			int w = (char)sb1[0];
+			int w = sb1[0];
 			// First letter back to the two-digit prefix: 'A' (65) minus 47 gives 18. Letters
 			// outside the range can decode to a different length, which the caller rejects.
 			sb2.Append((w - 47).ToString());
 			for (int i = 1; i < sb1.Length; ++i)
 			{
-				w = (char)sb1[i];
+				w = sb1[i];
 				sb2.Append((w - 65).ToString());
 			}
 			return sb2.ToString();

@@ -174,8 +174,7 @@ public class GUISettings : GUIBase
 
 		lblRecords.text = gameUtil.GetRecordsTextFromSave(lblWinRate);
 
-		long gUsrCoin = gameUtil.GetCoinsFromSave();
-		lblCoins.text = gameUtil.GetCoinsStr(gUsrCoin);
+		lblCoins.text = gameUtil.GetCoinsStr(gameUtil.GetCoinsFromSave());
 
 		// A missing gender defaults to "N", which shows both radio buttons off and blocks saving
 		// until M or F is chosen.

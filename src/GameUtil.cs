@@ -889,8 +889,7 @@ public class GameUtil
 
     public string GetBetRatioText()
     {
-        string betRatioText = betRatio.ToString();
-        return betRatioText;
+        return betRatio.ToString();
     }
 
     public string FilterMessage(string message)

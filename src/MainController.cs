@@ -64,7 +64,7 @@ public class MainController : MonoBehaviour
         }
         
         // The Flurry session only exists on Android, since InitFlurry starts it only there.
-        if(flurryAgent != null && flurryAgent!=null && Application.platform == RuntimePlatform.Android)
+        if(flurryAgent != null && Application.platform == RuntimePlatform.Android)
         {
             flurryAgent.onEndSession();
         }

@@ -313,8 +313,7 @@ public class ReportUtil
 
     public string getRoomID()
     {
-        string roomId = PrefsUtil.GetString(PrefsUtil.LastRoomName);
-        return roomId;
+        return PrefsUtil.GetString(PrefsUtil.LastRoomName);
     }
 
     /// <summary>

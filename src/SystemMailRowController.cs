@@ -65,7 +65,7 @@ public class SystemMailRowController : MonoBehaviour {
 		string desc = Localization.Get ("mail_msg_coin", true);
 		// The "%" placeholder gets the combined reward with group separators, e.g. 1234567 becomes
 		// "1,234,567".
-		lblDescription.text = desc.Replace ("%", string.Format("{0:#,###0}", (mail.ReferralReward + mail.ReferralBonus)).ToString ());
+		lblDescription.text = desc.Replace ("%", string.Format("{0:#,###0}", (mail.ReferralReward + mail.ReferralBonus)));
 	}
 
 	private void SetCoinsRewardContent() {

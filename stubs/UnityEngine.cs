@@ -344,8 +344,7 @@ namespace UnityEngine
             }
             else
             {
-                bool was = activeInHierarchy;
-                if (was)
+                if (activeInHierarchy)
                 {
                     Deactivating();
                 }
