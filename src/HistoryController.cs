@@ -1113,17 +1113,29 @@ public class HistoryController : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Takes the replay saved under key into replayList. An empty slot leaves the replay on the
+    /// board, and its list, as they are, and gives false.
+    /// </summary>
+    bool TakeSavedReplay(string key)
+    {
+        List<string> savedReplayList = HistoryPrefsUtil.GetStringList(key, false);
+        if (savedReplayList == null)
+        {
+            return false;
+        }
+        replayList = savedReplayList;
+        return true;
+    }
+
     public void OnLoadRecord1Clicked()
     {
         audioUtil.PlayButtonClickSound();
         if (!gameUtil.isReplayAfterPlaying)
         {
             gameUtil.replayId = 1;
-            List<string> savedReplayList = HistoryPrefsUtil.GetStringList("History1", false);
-            // An empty slot leaves the replay on the board, and its list, as they are.
-            if (savedReplayList != null)
+            if (TakeSavedReplay("History1"))
             {
-                replayList = savedReplayList;
                 //open
                 LoadReplay();
             }
@@ -1198,11 +1210,8 @@ public class HistoryController : MonoBehaviour
         if (!gameUtil.isReplayAfterPlaying)
         {
             gameUtil.replayId = 2;
-            List<string> savedReplayList = HistoryPrefsUtil.GetStringList("History2", false);
-            // An empty slot leaves the replay on the board, and its list, as they are.
-            if (savedReplayList != null)
+            if (TakeSavedReplay("History2"))
             {
-                replayList = savedReplayList;
                 //open
                 LoadReplay();
             }
@@ -1259,11 +1268,8 @@ public class HistoryController : MonoBehaviour
         if (!gameUtil.isReplayAfterPlaying)
         {
             gameUtil.replayId = 3;
-            List<string> savedReplayList = HistoryPrefsUtil.GetStringList("History3", false);
-            // An empty slot leaves the replay on the board, and its list, as they are.
-            if (savedReplayList != null)
+            if (TakeSavedReplay("History3"))
             {
-                replayList = savedReplayList;
                 //open
                 LoadReplay();
             }
@@ -1317,11 +1323,8 @@ public class HistoryController : MonoBehaviour
         if (!gameUtil.isReplayAfterPlaying)
         {
             gameUtil.replayId = 4;
-            List<string> savedReplayList = HistoryPrefsUtil.GetStringList("History4", false);
-            // An empty slot leaves the replay on the board, and its list, as they are.
-            if (savedReplayList != null)
+            if (TakeSavedReplay("History4"))
             {
-                replayList = savedReplayList;
                 //open
                 LoadReplay();
             }
@@ -1376,11 +1379,8 @@ public class HistoryController : MonoBehaviour
         if (!gameUtil.isReplayAfterPlaying)
         {
             gameUtil.replayId = 5;
-            List<string> savedReplayList = HistoryPrefsUtil.GetStringList("History5", false);
-            // An empty slot leaves the replay on the board, and its list, as they are.
-            if (savedReplayList != null)
+            if (TakeSavedReplay("History5"))
             {
-                replayList = savedReplayList;
                 //open
                 LoadReplay();
             }
